@@ -1,0 +1,362 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Text;
+using System.ComponentModel;
+
+namespace Alrerel.Graph
+{
+    [Serializable]
+    [TypeConverter(typeof(GridConverter))]
+    public class Grid : ICloneable
+    {
+        /// <summary>
+        /// Shared and mutable, so any change made through this instance is seen by every user of
+        /// None.
+        /// </summary>
+        public static readonly Grid None = new Grid();
+        private const int DefXGrid = 15;
+        private const int DefYGrid = 15;
+        private ChangeEventHandler m_change;
+        internal Color m_color;
+        internal bool m_draw;
+        internal Size m_size;
+        internal bool m_snap;
+        internal GridStyle m_style;
+
+        internal event ChangeEventHandler Change
+        {
+            add { m_change += value; }
+            remove { m_change -= value; }
+        }
+
+        public Grid()
+        {
+            this.Reset();
+        }
+
+        /// <summary>
+        /// Parses the layout written by ToString: "Draw = x; Snap = x; Style; Color; {Width=w,
+        /// Height=h}". Fields are found by position, so the order of the ToString appends must stay
+        /// the same.
+        /// </summary>
+        public Grid(string format)
+        {
+            var parts = format.Split(new[] { ';' });
+            var sizeText = parts[4].Trim();
+            // Strips the surrounding braces written by Size.ToString before splitting into Width
+            // and Height.
+            var sizeParts = sizeText.Substring(1, sizeText.Length - 2).Split(new[] { ',' });
+            var widthParts = sizeParts[0].Trim().Split(new[] { '=' });
+            var heightParts = sizeParts[1].Trim().Split(new[] { '=' });
+            var size = new Size(
+                Convert.ToInt32(widthParts[1].Trim()),
+                Convert.ToInt32(heightParts[1].Trim()));
+            if (size.Width < 0 || size.Height < 0)
+            {
+                throw new QuadaRenException(
+                    QuadaRen.GetExceptionText(
+                        QuadaRen.ExceptionType.GridSizeCannotBeNegative));
+            }
+            this.m_size = size;
+            // Only the exact text of bool.TrueString counts as true. Anything else gives false.
+            this.m_snap = (parts[0].Split(new[] { '=' })[1].Trim() ==
+                           bool.TrueString);
+            this.m_draw = (parts[1].Split(new[] { '=' })[1].Trim() ==
+                           bool.TrueString);
+            // The style name must match an enum member with the same case.
+            this.m_style = (GridStyle)
+                           Enum.Parse(typeof(GridStyle), parts[2].Trim(), false);
+            this.m_color = Color.FromName(parts[3].Trim());
+        }
+
+        public Grid(bool draw, bool snap, GridStyle style,
+                    Color color, Size size)
+        {
+            if (size.Width < 0 || size.Height < 0)
+            {
+                throw new QuadaRenException(
+                    QuadaRen.GetExceptionText(
+                        QuadaRen.ExceptionType.GridSizeCannotBeNegative));
+            }
+            this.m_draw = draw;
+            this.m_snap = snap;
+            this.m_style = style;
+            this.m_color = color;
+            this.m_size = size;
+        }
+
+        /// <summary>
+        /// Rounds to the nearest grid point on each axis separately. Coordinates are first
+        /// truncated toward zero, then a remainder of at least half a cell rounds up. For example,
+        /// with width 15, X 22.7 becomes 22, 22 % 15 = 7, and 7 &gt;= 15/2 = 7, so X becomes 30. An
+        /// axis whose size is 0 is left as the truncated value.
+        /// </summary>
+        internal PointF Adjust(PointF pt)
+        {
+            Point pointF = new Point((int)pt.X, (int)pt.Y);
+            if (m_size.Width > 0)
+            {
+                int num = pointF.X%m_size.Width;
+                if (num >= (m_size.Width/2))
+                {
+                    pointF.X += (m_size.Width - num);
+                }
+                else
+                {
+                    pointF.X -= num;
+                }
+            }
+            if (m_size.Height > 0)
+            {
+                int num2 = pointF.Y%m_size.Height;
+                if (num2 >= (m_size.Height/2))
+                {
+                    pointF.Y += (m_size.Height - num2);
+                }
+                else
+                {
+                    pointF.Y -= num2;
+                }
+            }
+            return new PointF((float)pointF.X, (float)pointF.Y);
+        }
+
+        public object Clone()
+        {
+            // Goes through the checking constructor, so the copy shares no state with this
+            // instance.
+            return new Grid(m_draw, m_snap, m_style, m_color, m_size);
+        }
+
+        internal bool Equals(object obj)
+        {
+            bool flag = false;
+            if (obj is Grid)
+            {
+                Grid grid = (Grid)obj;
+                if (((((m_draw == grid.m_draw) && (m_snap == grid.m_snap)) &&
+                      ((m_style == grid.m_style) && (m_color == grid.m_color))) &&
+                     (m_size.Width == grid.m_size.Width)) &&
+                    (m_size.Height == grid.m_size.Height))
+                {
+                    flag = true;
+                }
+            }
+            return flag;
+        }
+
+        /// <summary>
+        /// Must match the values set in Reset, or the designer will treat a reset grid as changed.
+        /// </summary>
+        internal bool IsDefault()
+        {
+            bool flag = false;
+            if (((((!m_draw && !m_snap) && (m_style == GridStyle.DottedLines)) &&
+                  (m_color == SystemColors.GrayText)) && (m_size.Width == 15)) &&
+                (m_size.Height == 15))
+            {
+                flag = true;
+            }
+            return flag;
+        }
+
+        internal virtual void OnChange(EventArgs e)
+        {
+            if (m_change != null)
+            {
+                m_change(this, e);
+            }
+        }
+
+        internal void Reset()
+        {
+            m_draw = false;
+            m_snap = false;
+            m_style = GridStyle.DottedLines;
+            m_color = SystemColors.GrayText;
+            m_size = new Size(15, 15);
+        }
+
+        public void ResetColor()
+        {
+            m_color = SystemColors.GrayText;
+        }
+
+        public void ResetSize()
+        {
+            m_size.Width = 15;
+            m_size.Height = 15;
+        }
+
+        /// <summary>
+        /// Designer pair with ResetColor: the colour is saved only when it differs from the
+        /// GrayText default.
+        /// </summary>
+        public bool ShouldSerializeColor()
+        {
+            return (m_color != SystemColors.GrayText);
+        }
+
+        /// <summary>
+        /// Designer pair with ResetSize: the size is saved only when it differs from 15 x 15.
+        /// </summary>
+        public bool ShouldSerializeSize()
+        {
+            return (m_size.Width != 15 || m_size.Height != 15);
+        }
+
+        public override string ToString()
+        {
+            StringBuilder builder = new StringBuilder("");
+            builder.Append("Draw = " + m_draw + "; ");
+            builder.Append("Snap = " + m_snap + "; ");
+            builder.Append(m_style.ToString() + "; ");
+            string str = m_color.IsNamedColor ? m_color.Name
+                                              : (string.Concat("[",
+                                                               m_color.R + "," + m_color.G + "," + m_color.B + "]"));
+            builder.Append(str + "; ");
+            builder.Append(m_size.ToString());
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Nothing is drawn when either size is 0, which also avoids dividing by zero below.
+        /// </summary>
+        internal void DrawPageGrid(Graphics gGraph, Rectangle rcRect)
+        {
+            if (m_size.Width != 0 && Size.Height != 0)
+            {
+                Size size = m_size;
+                Pen pen = new Pen(this.m_color);
+                // Integer division moves the start back to a grid multiple. For example, Left 37
+                // with width 15 starts at 30, so lines stay aligned to the page origin instead of
+                // the clip rectangle.
+                float num = (rcRect.Left/size.Width)*size.Width;
+                float num2 = (rcRect.Top/size.Height)*size.Height;
+                float right = rcRect.Right;
+                float bottom = rcRect.Bottom;
+                switch (this.m_style)
+                {
+                    case GridStyle.Pixels:
+                        {
+                            // One unit on and Height-1 units off along each vertical line leaves a
+                            // single dot per cell, which gives dots at the grid points.
+                            pen.DashPattern = new[]
+                                                  {
+                                                      1f, size.Height - 1f
+                                                  };
+                            for (float i = num;
+                                 i <= right;
+                                 i += size.Width)
+                            {
+                                gGraph.DrawLine(pen, i, num2,
+                                                i, bottom);
+                            }
+                            break;
+                        }
+                    case GridStyle.DottedLines:
+                        pen.Width = 1f;
+                        pen.DashStyle = DashStyle.Dot;
+                        for (float i = num;
+                             i <= right;
+                             i += size.Width)
+                        {
+                            gGraph.DrawLine(pen, i, num2,
+                                            i, bottom);
+                        }
+                        for (float j = num2;
+                             j <= bottom;
+                             j += size.Height)
+                        {
+                            gGraph.DrawLine(pen, num, j,
+                                            right, j);
+                        }
+                        break;
+                    case GridStyle.Lines:
+                        // A zero-width pen draws one pixel wide whatever the Graphics transform
+                        // is.
+                        pen.Width = 0;
+                        for (float i = num;
+                             i <= right;
+                             i += size.Width)
+                        {
+                            gGraph.DrawLine(pen, i, num2,
+                                            i, bottom);
+                        }
+                        for (float j = num2;
+                             j <= bottom;
+                             j += size.Height)
+                        {
+                            gGraph.DrawLine(pen, num, j,
+                                            right, j);
+                        }
+                        break;
+                }
+            }
+        }
+
+        [Description("Returns/sets the grid color."),
+         NotifyParentProperty(true)]
+        public Color Color
+        {
+            get { return m_color; }
+            set
+            {
+                // Change is raised only when the colour actually differs. The other property
+                // setters never raise it.
+                if (m_color != value)
+                {
+                    this.m_color = value;
+                    this.OnChange(EventArgs.Empty);
+                }
+            }
+        }
+
+        [DefaultValue(false), NotifyParentProperty(true),
+         Description("Determines whether the grid is displayed or not.")]
+        public bool Draw
+        {
+            get { return m_draw; }
+            set { m_draw = value; }
+        }
+
+        [NotifyParentProperty(true),
+         Description("Returns/sets the horizontal and vertical grid size."
+             )]
+        public Size Size
+        {
+            get { return m_size; }
+            set
+            {
+                // Zero is allowed, and it turns off drawing and snapping on that axis.
+                if (value.Width < 0 || value.Height < 0)
+                {
+                    throw new QuadaRenException(
+                        QuadaRen.GetExceptionText(
+                            QuadaRen.ExceptionType.GridSizeCannotBeNegative));
+                }
+                this.m_size = value;
+            }
+        }
+
+        [Description("Determines whether nodes are aligned on the grid."),
+         DefaultValue(false), NotifyParentProperty(true)]
+        public bool Snap
+        {
+            get { return m_snap; }
+            set { m_snap = value; }
+        }
+
+        [NotifyParentProperty(true),
+         DefaultValue(2),
+         Description("Returns/sets the grid style.")]
+        public GridStyle Style
+        {
+            get { return this.m_style; }
+            set { this.m_style = value; }
+        }
+
+        internal delegate void ChangeEventHandler(object sender, EventArgs e);
+    }
+}
