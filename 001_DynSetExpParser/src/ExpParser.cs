@@ -44,8 +44,8 @@ namespace DynSetExpParser
         /// </summary>
         public List<string> m_ltConvertedSparePartList;
         /// <summary>
-        /// Read position of GetToken; it is never reset, so a second parse on the same instance
-        /// starts where the last one stopped.
+        /// Read position of GetToken; ChangeExpression resets it, so each parse starts at the
+        /// beginning of m_sExpStr.
         /// </summary>
         private int m_nCurrStrIndex;
         /// <summary>
@@ -81,16 +81,12 @@ namespace DynSetExpParser
                 while ((!bFindEnd))
                 {
                     ch = m_sExpStr[m_nCurrStrIndex];
-                    // Operator characters end a pending operand; a gap of more than one character
-                    // is returned as an operand and the index is left on the operator, so the
-                    // operator is the next token.
+                    // Operator characters end a pending operand; a pending operand is returned and
+                    // the index is left on the operator, so the operator is the next token.
                     if ((ch == '(') || (ch == ')') || (ch == ';') || (ch == '['))
                     {
                         int nTokenLen = m_nCurrStrIndex - nOldCurrStrIndex;
-                        // A gap of exactly one character is dropped and the operator is returned
-                        // in its place, so a one-character operand is lost, e.g. "Y<A" yields "Y",
-                        // then "<", with "A" skipped.
-                        if (nTokenLen > 1)
+                        if (nTokenLen > 0)
                         {
                             sToken = m_sExpStr.Substring(nOldCurrStrIndex, m_nCurrStrIndex - nOldCurrStrIndex);
                             break;
@@ -105,7 +101,7 @@ namespace DynSetExpParser
                     else if ((ch == ']') || (ch == '<') || (ch == '{') || (ch == '}'))
                     {
                         int nTokenLen = m_nCurrStrIndex - nOldCurrStrIndex;
-                        if (nTokenLen > 1)
+                        if (nTokenLen > 0)
                         {
                             sToken = m_sExpStr.Substring(nOldCurrStrIndex, m_nCurrStrIndex - nOldCurrStrIndex);
                             break;
@@ -121,11 +117,11 @@ namespace DynSetExpParser
                     // Any other character, including '+', just extends the operand; so "Y1+Y2"
                     // comes back as one token unless an operator from the lists above splits it.
                     ++m_nCurrStrIndex;
-                    // At end of input, a trailing operand of one character returns "", as above.
+                    // At end of input, the trailing operand is returned.
                     if (m_nCurrStrIndex == nExpStrLen)
                     {
                         int nTokenLen = m_nCurrStrIndex - nOldCurrStrIndex;
-                        if (nTokenLen > 1)
+                        if (nTokenLen > 0)
                         {
                             sToken = m_sExpStr.Substring(nOldCurrStrIndex, m_nCurrStrIndex - nOldCurrStrIndex);
                             break;
@@ -149,6 +145,7 @@ namespace DynSetExpParser
             int nCode = 0;
 
             // Primes the lookahead before the top rule runs.
+            m_nCurrStrIndex = 0;
             string sToken = GetToken();
             m_sCurrToken = sToken;
 
@@ -572,9 +569,9 @@ namespace DynSetExpParser
                     int nStringLength = sCutSetStr.Length;
                     if (nStringLength > 0)
                     {
-                        // Uses the indices, not a first-written flag, so an empty first pair
-                        // leaves "+" at the front of the result.
-                        if ((nOrderElemIndex == 0) && (j == 0))
+                        // Tests whether anything is written yet, so an empty first pair
+                        // leaves no "+" at the front of the result.
+                        if (sCutSetFir.Length == 0)
                         {
                             sCutSetFir = sCutSetStr;
                         }
@@ -1042,7 +1039,7 @@ namespace DynSetExpParser
                     int nStringLength = sCutSetStr.Length;
                     if (nStringLength > 0)
                     {
-                        if ((nOrderElemIndex == 0) && (j == 0))
+                        if (sCutSetFir.Length == 0)
                         {
                             sCutSetFir = sCutSetStr;
                         }

@@ -62,8 +62,8 @@ namespace MarkovChainDeal
         }
 
         /// <summary>
-        /// Runs once, on the first compute call; later changes to the rate table or time point set
-        /// through SetLamdaList do not rebuild the scaled table.
+        /// Runs on the first compute call, and again after SetLamdaList gives a new rate table, so the
+        /// scaled table always matches the current rates.
         /// </summary>
         private void Initialize()
         {
@@ -334,6 +334,7 @@ namespace MarkovChainDeal
         public void SetLamdaList(Hashtable htTable)
         {
             m_htLamdaList = htTable;
+            m_bInit = false;
         }
     }
 }
