@@ -24,7 +24,7 @@ namespace Alrerel.Graph
 			this.m_iItem = item;
 			switch (action)
 			{
-			case Task.Action.ConnectionStyleDst:
+			case Action.ConnectionStyleDst:
 				// The destination style travels with the last point, because changing the style
 				// can move that end of the line.
 				this.m_nStyle = (int)lkLink.m_csConnectionStyleDst;
@@ -33,20 +33,20 @@ namespace Alrerel.Graph
 				// keep only the style.
 				return;
 
-			case Task.Action.ConnectionStyleOrg:
+			case Action.ConnectionStyleOrg:
 				this.m_nStyle = (int)lkLink.m_csConnectionStyleOrg;
 				this.m_ptfOld = lkLink.m_aptf[0];
 				return;
 
-			case Task.Action.EndCap:
+			case Action.EndCap:
 				this.m_nStyle = (int)lkLink.m_endCap;
 				break;
 
-			case Task.Action.StartCap:
+			case Action.StartCap:
 				this.m_nStyle = (int)lkLink.m_startCap;
 				break;
 
-			case Task.Action.Jump:
+			case Action.Jump:
 				this.m_nStyle = (int)lkLink.m_jump;
 				break;
 			}
@@ -67,7 +67,7 @@ namespace Alrerel.Graph
 			ConnectionStyle	  csOldConnStyle;
 			switch (this.m_aCode)
 			{
-			case Task.Action.ConnectionStyleDst:
+			case Action.ConnectionStyleDst:
 				// Length is read once so the same last index is used to read and write the
 				// endpoint.
 				nOldPos = lkLink.m_aptf.Length; // 记住原位置以后即可赋值
@@ -82,7 +82,7 @@ namespace Alrerel.Graph
 				this.m_ptfOld = ptfOld;
 				return;
 
-			case Task.Action.ConnectionStyleOrg:
+			case Action.ConnectionStyleOrg:
 				csOldConnStyle = lkLink.m_csConnectionStyleOrg;
 				ptfOld = lkLink.m_aptf[0];
 				lkLink.m_csConnectionStyleOrg = (ConnectionStyle)this.m_nStyle;
@@ -92,21 +92,21 @@ namespace Alrerel.Graph
 				this.m_ptfOld = ptfOld;
 				return;
 
-			case Task.Action.EndCap:
+			case Action.EndCap:
 				lcOldCap = lkLink.m_endCap;
 				lkLink.m_endCap = (LineCap)this.m_nStyle;
 				lkLink.InvalidateItem();
 				this.m_nStyle = (int)lcOldCap;
 				return;
 
-			case Task.Action.StartCap:
+			case Action.StartCap:
 				lcOldCap = lkLink.m_startCap;
 				lkLink.m_startCap = (LineCap)this.m_nStyle;
 				lkLink.InvalidateItem();
 				this.m_nStyle = (int)lcOldCap;
 				return;
 
-			case Task.Action.Jump:
+			case Action.Jump:
 				jumpOld = lkLink.m_jump;
 				lkLink.m_jump = (Jump)this.m_nStyle;
 				lkLink.InvalidateItem();

@@ -17,7 +17,7 @@ namespace Alrerel.Graph
 		internal ItemDashStyleTask(Item item)
 		{
 			// 先赋值再操作
-			base.m_aCode = Task.Action.DashStyle;
+			base.m_aCode = Action.DashStyle;
 			this.m_iItem = item;
 			this.m_dsDashStyle = this.Item.m_dashStyle;
 		}

@@ -25,36 +25,36 @@ namespace Alrerel.Graph
 			this.m_iItem = item;
 			switch (action)
 			{
-			case Task.Action.Dock:
+			case Action.Dock:
 				this.m_rcOld = ndNode.RC;
 				this.m_nValue = (int)ndNode.m_dsDockStyle;
 				return;
 
-			case Task.Action.AttachmentStyle:
+			case Action.AttachmentStyle:
 				this.m_rcOld = ndNode.RC;
 				this.m_nValue = (int)ndNode.m_asAttachmentStyle;
 				return;
 
 			// Alignment, image position, gradient and trimming leave the rectangle untouched, so
 			// m_rcOld stays empty for them.
-			case Task.Action.Alignment:
+			case Action.Alignment:
 				this.m_nValue = (int)ndNode.m_alignment;
 				return;
 
-			case Task.Action.AutoSize:
+			case Action.AutoSize:
 				this.m_rcOld = ndNode.RC;
 				this.m_nValue = (int)ndNode.m_autoSize;
 				return;
 
-			case Task.Action.ImagePosition:
+			case Action.ImagePosition:
 				this.m_nValue = (int)ndNode.m_imagePosition;
 				return;
 
-			case Task.Action.GradientMode:
+			case Action.GradientMode:
 				this.m_nValue = (int)ndNode.m_gradientMode;
 				return;
 
-			case Task.Action.Trimming:
+			case Action.Trimming:
 				this.m_nValue = (int)ndNode.m_trimming;
 				return;
 			}
@@ -79,7 +79,7 @@ namespace Alrerel.Graph
 			StringTrimming    stOld;
 			switch (this.m_aCode)
 			{
-			case Task.Action.AutoSize:
+			case Action.AutoSize:
 				asOld = ndNode.m_autoSize;
 				// The setter may resize the node. The saved rectangle below then puts back the
 				// exact earlier bounds.
@@ -96,7 +96,7 @@ namespace Alrerel.Graph
 				ndNode.InvalidateItem();
 				return;
 
-			case Task.Action.Dock:
+			case Action.Dock:
 				dsOld = ndNode.m_dsDockStyle;
 				ndNode.SetDockStyle((DockStyle)this.m_nValue);
 				this.m_nValue = (int)dsOld;
@@ -108,7 +108,7 @@ namespace Alrerel.Graph
 				ndNode.InvalidateItem();
 				return;
 
-			case Task.Action.AttachmentStyle:
+			case Action.AttachmentStyle:
 				asaOld = ndNode.m_asAttachmentStyle;
 				ndNode.SetAttachmentStyle((AttachmentStyle)this.m_nValue);
 				this.m_nValue = (int)asaOld;
@@ -120,7 +120,7 @@ namespace Alrerel.Graph
 				ndNode.InvalidateItem();
 				return;
 
-			case Task.Action.Alignment:
+			case Action.Alignment:
 				alOld = ndNode.m_alignment;
 				// These values are written straight to the field, since they do not change the
 				// node's size.
@@ -129,21 +129,21 @@ namespace Alrerel.Graph
 				ndNode.InvalidateItem();
 				return;
 
-			case Task.Action.ImagePosition:
+			case Action.ImagePosition:
 				ipOld = ndNode.m_imagePosition;
 				ndNode.m_imagePosition = (ImagePosition)this.m_nValue;
 				this.m_nValue = (int)ipOld;
 				ndNode.InvalidateItem();
 				return;
 
-			case Task.Action.GradientMode:
+			case Action.GradientMode:
 				lgmOld = ndNode.m_gradientMode;
 				ndNode.m_gradientMode = (LinearGradientMode)this.m_nValue;
 				this.m_nValue = (int)lgmOld;
 				ndNode.InvalidateItem();
 				return;
 
-			case Task.Action.Trimming:
+			case Action.Trimming:
 				stOld = ndNode.m_trimming;
 				ndNode.m_trimming = (StringTrimming)this.m_nValue;
 				this.m_nValue = (int)stOld;

@@ -15,7 +15,7 @@ namespace Alrerel.Graph
 
 		internal ItemDrawWidthTask(Item itCurrItem)
 		{
-			m_aCode = Task.Action.DrawWidth;
+			m_aCode = Action.DrawWidth;
 			m_iItem = itCurrItem;
 			m_nDrawWidth = this.Item.m_drawWidth;
 		}

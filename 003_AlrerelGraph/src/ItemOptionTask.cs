@@ -19,10 +19,10 @@ namespace Alrerel.Graph
 			base.m_aCode = action;
 			switch (this.m_aCode)
 			{
-			case Task.Action.Logical: this.bFlag = this.Item.m_logical; break;
-			case Task.Action.OwnerDraw: this.bFlag = this.Item.m_ownerDraw; break;
-			case Task.Action.Selectable: this.bFlag = this.Item.m_selectable; break;
-			case Task.Action.Hidden: this.bFlag = this.Item.m_hidden; break;
+			case Action.Logical: this.bFlag = this.Item.m_logical; break;
+			case Action.OwnerDraw: this.bFlag = this.Item.m_ownerDraw; break;
+			case Action.Selectable: this.bFlag = this.Item.m_selectable; break;
+			case Action.Hidden: this.bFlag = this.Item.m_hidden; break;
 			}
 		}
 
@@ -36,19 +36,19 @@ namespace Alrerel.Graph
 			bool	 bTemp;
 			switch (this.m_aCode)
 			{
-			case Task.Action.Logical:
+			case Action.Logical:
 				bTemp = this.Item.m_logical;
 				this.Item.m_logical = this.bFlag;
 				this.bFlag = bTemp;
 				return;
 
-			case Task.Action.OwnerDraw:
+			case Action.OwnerDraw:
 				bTemp = this.Item.m_ownerDraw;
 				this.Item.m_ownerDraw = this.bFlag;
 				this.bFlag = bTemp;
 				return;
 
-			case Task.Action.Selectable:
+			case Action.Selectable:
 				bTemp = this.Item.m_selectable;
 				// Selectable goes through SetSelectable2 and not the field, so whatever the setter
 				// does also runs on undo.
@@ -56,7 +56,7 @@ namespace Alrerel.Graph
 				this.bFlag = bTemp;
 				return;
 
-			case Task.Action.Hidden:
+			case Action.Hidden:
 				bTemp = this.Item.m_hidden;
 				this.Item.m_hidden = this.bFlag;
 				// Only hidden repaints, because it changes what is drawn.

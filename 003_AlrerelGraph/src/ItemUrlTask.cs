@@ -16,7 +16,7 @@ namespace Alrerel.Graph
 		internal ItemUrlTask(Item item)
 		{
 			// 先赋值再操作
-			base.m_aCode = Task.Action.Url;
+			base.m_aCode = Action.Url;
 			this.m_iItem = item;
 			this.m_sUrl = this.Item.m_sUrl;
 		}

@@ -3061,8 +3061,8 @@ namespace Alrerel.Graph
 			{
 				if (nodeChild.m_asAttachmentStyle == AttachmentStyle.Item)
 				{
-					if ( nSegmentIndex == nodeChild.ag ||
-						nSegmentIndex == nodeChild.ag - 1)
+					if ( nSegmentIndex == nodeChild.m_nAttachSegment ||
+						nSegmentIndex == nodeChild.m_nAttachSegment - 1)
 					{
 						PointF pt = nodeChild.Location;
 						nodeChild.SetLocation2(new PointF(pt.X + fXGap, pt.Y + fYGap));
@@ -3181,8 +3181,8 @@ namespace Alrerel.Graph
 			{
 				if (nodeChild.m_asAttachmentStyle == AttachmentStyle.Item)
 				{
-					int i = nodeChild.ag;
-					sz = nodeChild.af;					
+					int i = nodeChild.m_nAttachSegment;
+					sz = nodeChild.m_szAttachOffset;					
 					pt = Misc.MiddlePoint(m_aptf[i], m_aptf[i + 1]);
 					nodeChild.SetLocation2(new PointF(
 						pt.X + sz.Width - nodeChild.Size.Width / 2,

@@ -16,7 +16,7 @@ namespace Alrerel.Graph
 
 		internal LinkMoveTask(Link lkLink)
 		{
-			base.m_aCode = Task.Action.LinkMove;
+			base.m_aCode = Action.LinkMove;
 			this.m_iItem = lkLink;
 			this.m_aLkPTF = new PointF[lkLink.m_aptf.Length];
 			lkLink.m_aptf.CopyTo(this.m_aLkPTF, 0);

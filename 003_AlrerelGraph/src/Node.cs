@@ -559,7 +559,8 @@ namespace Alrerel.Graph
         {
             // The deletion is wrapped in its own undo group only when the caller has not opened
             // one. Inside a larger operation, the removals join the caller's group instead.
-            if (m_af.m_undo.CanUndoRedo && !this.m_af.m_undo.IsCurrentActionGroup())
+            bool bOwnGroup = m_af.m_undo.CanUndoRedo && !this.m_af.m_undo.IsCurrentActionGroup();
+            if (bOwnGroup)
             {
                 this.m_af.m_undo.BeginActionInternal(Action.ClearNodes);
             }
@@ -601,9 +602,9 @@ namespace Alrerel.Graph
                     }
                 }
             }
-            // The condition is repeated so the group is closed only if this method opened it. The
-            // changed counter is then raised once for the whole batch.
-            if (m_af.m_undo.CanUndoRedo && !this.m_af.m_undo.IsCurrentActionGroup())
+            // The group is closed only if this method opened it. The changed counter is then
+            // raised once for the whole batch.
+            if (bOwnGroup)
             {
                 this.m_af.m_undo.EndActionInternal();
                 this.m_af.IncrementChangedFlag(1);

@@ -75,7 +75,7 @@ namespace Alrerel.Graph
 			// Moving the links to the restored rectangle first means the saved ends below override
 			// the positions it computed.
 			ndDst.AdjustNodeLinks();
-			ndDst.j();
+			ndDst.DockChildren();
 			this.m_rcOldrc = oldrc;
 			ndDst.InvalidateItem();
 

@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Text;
+using System.Resources;
 using System.Windows.Forms;
+using System.Xml;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 
@@ -1097,5 +1100,1225 @@ namespace Alrerel.Graph
             this.m_item.InvalidateItem();
             this.m_oldValue = textColor;
         }
+    }
+
+    /// <summary>
+    /// The diagram control. It owns the nodes and links, draws them in z-order, keeps the extent
+    /// of the diagram for scrolling and records every change in its Undoman.
+    /// </summary>
+    [Designer(typeof(QuadaRenDesigner))]
+    [LicenseProvider(typeof(QuadaRenLicenseProvider))]
+    public class QuadaRen : ScrollableControl
+    {
+        #region Nested types
+
+        /// <summary>
+        /// Keys of the exception texts; each name is also the resource key of its text in af.resx.
+        /// </summary>
+        internal enum ExceptionType
+        {
+            AdjustDst,
+            AdjustOrg,
+            ArgumentsNotValid,
+            ChangePoints,
+            DrawWidthCannotBeNegative,
+            GridSizeCannotBeNegative,
+            ItemAlreadyOwned,
+            ItemMustBeInGraph,
+            OutOfAreaError,
+            ShadowSizeCannotBeNegative,
+            TextMarginLimits,
+            ZoomMustBePositive
+        }
+
+        public delegate void DesignModeChangeEventHandler(object sender, EventArgs e);
+        public delegate void BeforeAddLinkEventHandler(object sender, BeforeAddLinkEventArgs e);
+        public delegate void AfterAddLinkEventHandler(object sender, AfterAddLinkEventArgs e);
+        public delegate void BeforeRemoveLinkEventHandler(object sender, BeforeRemoveLinkEventArgs e);
+        public delegate void AfterRemoveLinkEventHandler(object sender, AfterRemoveLinkEventArgs e);
+        public delegate void BeforeRemoveNodeEventHandler(object sender, BeforeRemoveNodeEventArgs e);
+        public delegate void AfterRemoveNodeEventHandler(object sender, AfterRemoveNodeEventArgs e);
+        public delegate void DrawNodeEventHandler(object sender, DrawNodeEventArgs e);
+        public delegate void DrawLinkEventHandler(object sender, DrawLinkEventArgs e);
+        public delegate void ExtraDataEventHandler(object sender, ExtraDataEventArgs e);
+
+        /// <summary>
+        /// The nodes of the graph in the order they were added. Removing a node through this
+        /// collection removes it from the graph with its links.
+        /// </summary>
+        public class NodesCollection : ICollection
+        {
+            private QuadaRen m_af;
+            private ArrayList m_alNodes = new ArrayList();
+
+            private NodesCollection()
+            {
+            }
+
+            internal NodesCollection(QuadaRen af)
+            {
+                m_af = af;
+            }
+
+            internal int Add(Node node)
+            {
+                return m_alNodes.Add(node);
+            }
+
+            /// <summary>
+            /// Takes the node out of the list only; RemoveNode does the rest.
+            /// </summary>
+            internal void Remove2(Node node)
+            {
+                m_alNodes.Remove(node);
+            }
+
+            /// <summary>
+            /// Removes every node, and with them every link, from the graph as one undo step.
+            /// </summary>
+            public void Clear()
+            {
+                bool bGroup = m_af.m_undo.CanUndoRedo && !m_af.m_undo.IsCurrentActionGroup();
+                if (bGroup)
+                {
+                    m_af.m_undo.BeginActionInternal(Action.ClearNodes);
+                }
+                for (int i = m_alNodes.Count - 1; i >= 0; i--)
+                {
+                    // A node removed as the child of another one is already gone from the list.
+                    if (i < m_alNodes.Count)
+                    {
+                        m_af.RemoveNode((Node)m_alNodes[i]);
+                    }
+                }
+                if (bGroup)
+                {
+                    m_af.m_undo.EndActionInternal();
+                }
+            }
+
+            public bool Contains(Node node)
+            {
+                return m_alNodes.Contains(node);
+            }
+
+            public int IndexOf(Node node)
+            {
+                return m_alNodes.IndexOf(node);
+            }
+
+            /// <summary>
+            /// Removes the node from the graph, with its links.
+            /// </summary>
+            public void Remove(Node node)
+            {
+                m_af.RemoveNode(node);
+            }
+
+            public Node this[int index]
+            {
+                get
+                {
+                    return (Node)m_alNodes[index];
+                }
+            }
+
+            public int Count
+            {
+                get { return m_alNodes.Count; }
+            }
+
+            public bool IsSynchronized
+            {
+                get { return false; }
+            }
+
+            public object SyncRoot
+            {
+                get { return this; }
+            }
+
+            public void CopyTo(Array array, int index)
+            {
+                m_alNodes.CopyTo(array, index);
+            }
+
+            public IEnumerator GetEnumerator()
+            {
+                return m_alNodes.GetEnumerator();
+            }
+        }
+
+        #endregion
+
+        #region Fields
+
+        private static ResourceManager m_rmResources = new ResourceManager("Alrerel.Graph.af", typeof(QuadaRen).Assembly);
+
+        internal Undoman m_undo;
+        internal Connect m_connect;
+        internal DefNode m_defnode;
+        internal DefLink m_deflink;
+        internal ItemsCollection m_items;
+        internal ItemsCollection m_selItems;
+        internal NodesCollection m_nodes;
+        internal ImagesCollection m_icImages;
+        /// <summary>
+        /// Size of the selection handles, in device pixels.
+        /// </summary>
+        internal int m_selGrabSize;
+        /// <summary>
+        /// Repaints of single items are suspended while this is not zero (BeginUpdate/EndUpdate).
+        /// </summary>
+        internal int m_repaint;
+        /// <summary>
+        /// Distance within which a link is hit, in world units; follows the zoom.
+        /// </summary>
+        internal float m_linkWidthWorld;
+        internal JumpSize m_jsJumpSize;
+        internal RoundedCornerSize m_rcRoundedCornerSize;
+        internal bool m_inPlaceEdition;
+        /// <summary>
+        /// When true, the add and remove events of links fire only for changes made with the mouse.
+        /// </summary>
+        internal bool m_bInteractiveEventsOnly;
+        internal bool m_licensed;
+        internal License license;
+
+        /// <summary>
+        /// Distance within which a link is hit, in device pixels.
+        /// </summary>
+        private const float LinkHitWidth = 4f;
+        private Zoom m_zoom;
+        private Grid m_grid;
+        private RectangleF m_rcGraph;
+        private int m_nChangedFlag;
+        private bool m_bSelChanged;
+        private InPlaceTextBox m_tbInPlace;
+
+        #endregion
+
+        #region Construction and destruction
+
+        public QuadaRen()
+        {
+            m_licensed = LicenseManager.IsValid(typeof(QuadaRen), this, out license);
+
+            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer |
+                ControlStyles.ResizeRedraw | ControlStyles.UserPaint | ControlStyles.Selectable, true);
+            BackColor = SystemColors.Window;
+            AutoScroll = true;
+
+            m_undo = new Undoman(this);
+            m_connect = new Connect(this);
+            m_items = new ItemsCollection();
+            m_items.ClearColl += new ItemsCollection.ClearCollEventHandler(items_ClearColl);
+            m_items.RemoveAtIndex += new ItemsCollection.RemoveAtIndexEventHandler(items_RemoveAtIndex);
+            m_selItems = new ItemsCollection();
+            m_selItems.ClearColl += new ItemsCollection.ClearCollEventHandler(selItems_ClearColl);
+            m_selItems.RemoveAtIndex += new ItemsCollection.RemoveAtIndexEventHandler(selItems_RemoveAtIndex);
+            m_nodes = new NodesCollection(this);
+            m_icImages = new ImagesCollection();
+            m_defnode = new DefNode();
+            m_defnode.Change += new DefNode.ChangeEventHandler(def_Change);
+            m_deflink = new DefLink();
+            m_deflink.Change += new DefLink.ChangeEventHandler(def_Change);
+            m_grid = new Grid();
+            m_grid.Change += new Grid.ChangeEventHandler(grid_Change);
+            m_zoom = new Zoom();
+            m_zoom.Change += new Zoom.ChangeEventHandler(zoom_Change);
+
+            m_selGrabSize = 6;
+            m_linkWidthWorld = LinkHitWidth;
+            m_jsJumpSize = JumpSize.Medium;
+            m_rcRoundedCornerSize = RoundedCornerSize.Medium;
+            m_repaint = 0;
+            m_rcGraph = new RectangleF(0f, 0f, 0f, 0f);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && license != null)
+            {
+                license.Dispose();
+                license = null;
+            }
+            base.Dispose(disposing);
+        }
+
+        #endregion
+
+        #region Events
+
+        /// <summary>
+        /// Raised in design mode when the defaults that the designer's sample diagram uses change.
+        /// </summary>
+        public event DesignModeChangeEventHandler DesignModeChange;
+        /// <summary>
+        /// Raised before a link is added; setting Cancel.Cancel keeps it out of the graph.
+        /// </summary>
+        public event BeforeAddLinkEventHandler BeforeAddLink;
+        public event AfterAddLinkEventHandler AfterAddLink;
+        /// <summary>
+        /// Raised before a link is removed; setting Cancel.Cancel keeps it in the graph.
+        /// </summary>
+        public event BeforeRemoveLinkEventHandler BeforeRemoveLink;
+        public event AfterRemoveLinkEventHandler AfterRemoveLink;
+        /// <summary>
+        /// Raised before a node is removed; setting Cancel.Cancel keeps it in the graph.
+        /// </summary>
+        public event BeforeRemoveNodeEventHandler BeforeRemoveNode;
+        public event AfterRemoveNodeEventHandler AfterRemoveNode;
+        /// <summary>
+        /// Raised when the selection has changed.
+        /// </summary>
+        public event EventHandler SelectionChanged;
+        /// <summary>
+        /// Raised for a node with OwnerDraw set; the handler draws and sets the parts left to the control.
+        /// </summary>
+        public event DrawNodeEventHandler DrawNode;
+        /// <summary>
+        /// Raised for a link with OwnerDraw set; the handler draws and sets the parts left to the control.
+        /// </summary>
+        public event DrawLinkEventHandler DrawLink;
+        /// <summary>
+        /// Raised at the end of each node written to XML, to add the host's own elements.
+        /// </summary>
+        public event ExtraDataEventHandler NodeExtraDataWriting;
+        /// <summary>
+        /// Raised for each element of a node that the node itself does not read.
+        /// </summary>
+        public event ExtraDataEventHandler NodeExtraDataReading;
+        public event ExtraDataEventHandler LinkExtraDataWriting;
+        public event ExtraDataEventHandler LinkExtraDataReading;
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Every node and link of the graph in z-order, the last one drawn on top.
+        /// </summary>
+        [Browsable(false)]
+        public ItemsCollection Items
+        {
+            get { return m_items; }
+        }
+
+        /// <summary>
+        /// The selected items; the first one is the primary selection.
+        /// </summary>
+        [Browsable(false)]
+        public ItemsCollection SelectedItems
+        {
+            get { return m_selItems; }
+        }
+
+        /// <summary>
+        /// The nodes of the graph.
+        /// </summary>
+        [Browsable(false)]
+        public NodesCollection Nodes
+        {
+            get { return m_nodes; }
+        }
+
+        /// <summary>
+        /// The default node: new nodes take its values and XML leaves out what equals them.
+        /// </summary>
+        [Category("Defaults")]
+        public DefNode DefNodeProp
+        {
+            get { return m_defnode; }
+        }
+
+        /// <summary>
+        /// The images that Node.ImageIndex indexes.
+        /// </summary>
+        [Category("Appearance")]
+        public ImagesCollection Images
+        {
+            get { return m_icImages; }
+        }
+
+        /// <summary>
+        /// The zoom of the view; world units are device pixels at zoom 1.
+        /// </summary>
+        [Category("Appearance")]
+        public Zoom Zoom
+        {
+            get { return m_zoom; }
+            set
+            {
+                if (value != null && !m_zoom.Equals(value))
+                {
+                    m_zoom.Change -= new Zoom.ChangeEventHandler(zoom_Change);
+                    m_zoom = value;
+                    m_zoom.Change += new Zoom.ChangeEventHandler(zoom_Change);
+                    zoom_Change(m_zoom, EventArgs.Empty);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The grid drawn under the diagram and used to snap moved nodes.
+        /// </summary>
+        [Category("Appearance")]
+        public Grid Grid
+        {
+            get { return m_grid; }
+            set
+            {
+                if (value != null && value != m_grid)
+                {
+                    m_grid.Change -= new Grid.ChangeEventHandler(grid_Change);
+                    m_grid = value;
+                    m_grid.Change += new Grid.ChangeEventHandler(grid_Change);
+                    Invalidate();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Size of the arcs drawn where links with a jump cross earlier links.
+        /// </summary>
+        [Category("Appearance"), DefaultValue(JumpSize.Medium)]
+        public JumpSize JumpSize
+        {
+            get { return m_jsJumpSize; }
+            set
+            {
+                if (m_jsJumpSize != value)
+                {
+                    m_jsJumpSize = value;
+                    Invalidate();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Size of the rounded corners of links whose Line has RoundedCorner set.
+        /// </summary>
+        [Category("Appearance"), DefaultValue(RoundedCornerSize.Medium)]
+        public RoundedCornerSize RoundedCornerSize
+        {
+            get { return m_rcRoundedCornerSize; }
+            set
+            {
+                if (m_rcRoundedCornerSize != value)
+                {
+                    m_rcRoundedCornerSize = value;
+                    Invalidate();
+                }
+            }
+        }
+
+        /// <summary>
+        /// When true, the add and remove events of links fire only for changes made with the mouse.
+        /// </summary>
+        [Category("Behavior"), DefaultValue(false)]
+        public bool InteractiveEventsOnly
+        {
+            get { return m_bInteractiveEventsOnly; }
+            set { m_bInteractiveEventsOnly = value; }
+        }
+
+        /// <summary>
+        /// The extent of the diagram in world units; it always holds the origin.
+        /// </summary>
+        [Browsable(false)]
+        public RectangleF GraphRect
+        {
+            get { return m_rcGraph; }
+        }
+
+        /// <summary>
+        /// The scroll offset in device pixels. Setting a position beyond the scrollable region pads
+        /// the region so the position can be reached.
+        /// </summary>
+        [Browsable(false)]
+        public Point ScrollPosition
+        {
+            get
+            {
+                Point pt = AutoScrollPosition;
+                return new Point(-pt.X, -pt.Y);
+            }
+            set
+            {
+                Point pt = new Point(Math.Max(value.X, 0), Math.Max(value.Y, 0));
+                Size szMin = AutoScrollMinSize;
+                Size szClient = ClientSize;
+                Size szNeed = new Size(Math.Max(szMin.Width, pt.X + szClient.Width), Math.Max(szMin.Height, pt.Y + szClient.Height));
+                if (szNeed != szMin)
+                {
+                    AutoScrollMinSize = szNeed;
+                }
+                AutoScrollPosition = pt;
+                Invalidate();
+            }
+        }
+
+        /// <summary>
+        /// Whether changes are recorded for undo now.
+        /// </summary>
+        internal bool UndoAllowed
+        {
+            get { return m_undo.CanUndoRedo && !m_undo.SkipUndo; }
+        }
+
+        /// <summary>
+        /// True when one world unit is one device pixel, so images can be drawn at whole pixels.
+        /// </summary>
+        internal bool IsOnePixelUnit
+        {
+            get { return m_zoom.X == 1f && m_zoom.Y == 1f; }
+        }
+
+        #endregion
+
+        #region Nodes and links
+
+        /// <summary>
+        /// Adds a node to the graph.
+        /// </summary>
+        /// <exception cref="QuadaRenException">The node already belongs to a graph.</exception>
+        public void AddNode(Node node)
+        {
+            if (node.Existing)
+            {
+                throw new QuadaRenException(GetExceptionText(ExceptionType.ItemAlreadyOwned));
+            }
+            node.m_af = this;
+            m_nodes.Add(node);
+            m_items.Add(node);
+            node.AdjustNodeSize();
+            UpdateRect2(node.GetShadowRect());
+            node.InvalidateItem();
+            if (UndoAllowed)
+            {
+                m_undo.SubmitTask(new AddNodeTask(node));
+            }
+            // Undo and redo replay this with SkipUndo set and count the change themselves.
+            if (!m_undo.SkipUndo)
+            {
+                IncrementChangedFlag(1);
+            }
+        }
+
+        /// <summary>
+        /// Removes a node from the graph with its links, and with its children when its
+        /// RemoveChildren is set, as one undo step.
+        /// </summary>
+        public void RemoveNode(Node node)
+        {
+            if (!node.Existing || node.m_af != this)
+            {
+                return;
+            }
+            BeforeRemoveNodeEventArgs eBefore = new BeforeRemoveNodeEventArgs(node);
+            if (BeforeRemoveNode != null)
+            {
+                BeforeRemoveNode(this, eBefore);
+            }
+            if (eBefore.Cancel.Cancel)
+            {
+                return;
+            }
+            bool bGroup = m_undo.CanUndoRedo && !m_undo.IsCurrentActionGroup();
+            if (bGroup)
+            {
+                m_undo.BeginActionInternal(Action.NodeRemove);
+            }
+            // The links go first, so undo brings the node back before its links.
+            ArrayList alLinks = new ArrayList(node.m_aLinks);
+            foreach (Link link in alLinks)
+            {
+                if (link.Existing)
+                {
+                    RemoveLink(link);
+                }
+            }
+            if (node.m_bRemoveChildren)
+            {
+                for (int i = node.m_ccChildren.Count - 1; i >= 0; i--)
+                {
+                    RemoveNode(node.m_ccChildren[i]);
+                }
+            }
+            if (node.m_selected)
+            {
+                node.Selected = false;
+            }
+            node.InvalidateItem();
+            if (UndoAllowed)
+            {
+                m_undo.SubmitTask(new DeleteNodeTask(node, node.ZOrder));
+            }
+            m_nodes.Remove2(node);
+            m_items.Remove(node);
+            node.m_af = null;
+            UpdateRect_ab();
+            if (!m_undo.SkipUndo)
+            {
+                IncrementChangedFlag(1);
+            }
+            if (bGroup)
+            {
+                m_undo.EndActionInternal();
+            }
+            if (AfterRemoveNode != null)
+            {
+                AfterRemoveNode(this, new AfterRemoveNodeEventArgs(node));
+            }
+        }
+
+        /// <summary>
+        /// Adds a link from org to dst.
+        /// </summary>
+        /// <exception cref="QuadaRenException">The link already belongs to a graph.</exception>
+        public void AddLink(Link link, Node org, Node dst)
+        {
+            if (link.Existing)
+            {
+                throw new QuadaRenException(GetExceptionText(ExceptionType.ItemAlreadyOwned));
+            }
+            AddLink2(link, org, dst);
+        }
+
+        /// <summary>
+        /// Adds a link that belongs to no graph: joins it to its nodes, builds its points and
+        /// records the change.
+        /// </summary>
+        internal void AddLink2(Link link, Node org, Node dst)
+        {
+            if (!m_bInteractiveEventsOnly && IfCancelAddLink(org, dst))
+            {
+                return;
+            }
+            link.m_org = org;
+            link.m_dst = dst;
+            AddLinkToGraph(link);
+            link.InitPoints();
+            if (link.m_line.HVStyle)
+            {
+                link.ChangeLineStyle();
+            }
+            link.CalcRect();
+            UpdateRect2(link.m_rcSeg);
+            link.InvalidateItem();
+            if (UndoAllowed)
+            {
+                m_undo.SubmitTask(new AddLinkTask(link));
+            }
+            if (!m_undo.SkipUndo)
+            {
+                IncrementChangedFlag(1);
+            }
+            if (!m_bInteractiveEventsOnly)
+            {
+                FireAfteAddLinkEvent(link);
+            }
+        }
+
+        /// <summary>
+        /// Removes a link from the graph, with its children when its RemoveChildren is set.
+        /// </summary>
+        public void RemoveLink(Link link)
+        {
+            if (!link.Existing || link.m_af != this)
+            {
+                return;
+            }
+            if (!m_bInteractiveEventsOnly && IfCancelRemoveLink(link))
+            {
+                return;
+            }
+            bool bGroup = m_undo.CanUndoRedo && !m_undo.IsCurrentActionGroup() && link.m_bRemoveChildren && link.m_ccChildren.Count > 0;
+            if (bGroup)
+            {
+                m_undo.BeginActionInternal(Action.LinkRemove);
+            }
+            if (link.m_bRemoveChildren)
+            {
+                for (int i = link.m_ccChildren.Count - 1; i >= 0; i--)
+                {
+                    RemoveNode(link.m_ccChildren[i]);
+                }
+            }
+            // The task reads the link's place and children, so it is made before the removal.
+            if (UndoAllowed)
+            {
+                m_undo.SubmitTask(new DeleteLinkTask(link, link.ZOrder));
+            }
+            if (link.m_selected)
+            {
+                link.Selected = false;
+            }
+            link.InvalidateItem();
+            RemoveLinkFromGraph(link);
+            if (!m_undo.SkipUndo)
+            {
+                IncrementChangedFlag(1);
+            }
+            if (bGroup)
+            {
+                m_undo.EndActionInternal();
+            }
+            if (!m_bInteractiveEventsOnly)
+            {
+                FireAfteRemoveLinkEvent(link);
+            }
+        }
+
+        /// <summary>
+        /// Puts back a link that keeps its nodes and points; no undo, no event.
+        /// </summary>
+        internal void AddLinkToGraph(Link link)
+        {
+            link.m_af = this;
+            // A reflexive link goes into its node's list twice, one after the other.
+            link.m_org.m_aLinks.Add(link);
+            link.m_dst.m_aLinks.Add(link);
+            m_items.Add(link);
+        }
+
+        /// <summary>
+        /// Takes a link out of the graph; it keeps its nodes and points for undo.
+        /// </summary>
+        internal void RemoveLinkFromGraph(Link link)
+        {
+            link.m_org.m_aLinks.Remove(link);
+            link.m_dst.m_aLinks.Remove(link);
+            m_items.Remove(link);
+            link.m_af = null;
+        }
+
+        internal bool IfCancelAddLink(Node org, Node dst)
+        {
+            BeforeAddLinkEventArgs e = new BeforeAddLinkEventArgs(org, dst);
+            if (BeforeAddLink != null)
+            {
+                BeforeAddLink(this, e);
+            }
+            return e.Cancel.Cancel;
+        }
+
+        internal bool IfCancelRemoveLink(Link link)
+        {
+            BeforeRemoveLinkEventArgs e = new BeforeRemoveLinkEventArgs(link);
+            if (BeforeRemoveLink != null)
+            {
+                BeforeRemoveLink(this, e);
+            }
+            return e.Cancel.Cancel;
+        }
+
+        internal void FireAfteAddLinkEvent(Link link)
+        {
+            if (AfterAddLink != null)
+            {
+                AfterAddLink(this, new AfterAddLinkEventArgs(link));
+            }
+        }
+
+        internal void FireAfteRemoveLinkEvent(Link link)
+        {
+            if (AfterRemoveLink != null)
+            {
+                AfterRemoveLink(this, new AfterRemoveLinkEventArgs(link));
+            }
+        }
+
+        private void items_ClearColl(object sender, EventArgs e)
+        {
+            m_nodes.Clear();
+        }
+
+        private void items_RemoveAtIndex(object sender, RemoveAtIndexEventArgs e)
+        {
+            Item item = m_items[e.Index];
+            if (item is Node)
+            {
+                RemoveNode((Node)item);
+            }
+            else
+            {
+                RemoveLink((Link)item);
+            }
+        }
+
+        private void selItems_ClearColl(object sender, EventArgs e)
+        {
+            ArrayList alSelected = new ArrayList(m_selItems);
+            foreach (Item item in alSelected)
+            {
+                item.Selected = false;
+            }
+        }
+
+        private void selItems_RemoveAtIndex(object sender, RemoveAtIndexEventArgs e)
+        {
+            m_selItems[e.Index].Selected = false;
+        }
+
+        #endregion
+
+        #region Extent and scrolling
+
+        /// <summary>
+        /// Recomputes the extent from every item, so it may shrink.
+        /// </summary>
+        public void UpdateRect()
+        {
+            RectangleF rc = new RectangleF(0f, 0f, 0f, 0f);
+            foreach (Item item in m_items)
+            {
+                RectangleF rcItem = (item is Node) ? ((Node)item).GetShadowRect() : ((Link)item).m_rcSeg;
+                rc = RectangleF.Union(rc, rcItem);
+            }
+            m_rcGraph = rc;
+            UpdateScrollSize();
+        }
+
+        internal void UpdateRect_ab()
+        {
+            UpdateRect();
+        }
+
+        /// <summary>
+        /// Grows the extent to hold rc.
+        /// </summary>
+        internal void UpdateRect2(RectangleF rc)
+        {
+            if (!m_rcGraph.Contains(rc))
+            {
+                m_rcGraph = RectangleF.Union(m_rcGraph, rc);
+                UpdateScrollSize();
+            }
+        }
+
+        internal void UpdateRectByRect(RectangleF rc)
+        {
+            UpdateRect2(rc);
+        }
+
+        private void UpdateScrollSize()
+        {
+            AutoScrollMinSize = new Size((int)Math.Ceiling(m_rcGraph.Right * m_zoom.X), (int)Math.Ceiling(m_rcGraph.Bottom * m_zoom.Y));
+        }
+
+        /// <summary>
+        /// The visible part of the diagram in world units.
+        /// </summary>
+        public Rectangle GetClientRectangleInWorldCoordinates()
+        {
+            Point pt = ScrollPosition;
+            Size sz = ClientSize;
+            return Rectangle.Round(new RectangleF(pt.X / m_zoom.X, pt.Y / m_zoom.Y, sz.Width / m_zoom.X, sz.Height / m_zoom.Y));
+        }
+
+        /// <summary>
+        /// True when rc lies wholly outside the visible area, so nothing in it can show.
+        /// </summary>
+        internal bool d(RectangleF rc)
+        {
+            return !rc.IntersectsWith(GetClientRectangleInWorldCoordinates());
+        }
+
+        #endregion
+
+        #region Coordinates
+
+        /// <summary>
+        /// Sets g to draw and measure in world units: the zoom, then the scroll offset.
+        /// </summary>
+        internal void CoordinatesDeviceToWorld(Graphics g)
+        {
+            Point pt = AutoScrollPosition;
+            g.PageUnit = GraphicsUnit.Pixel;
+            g.ResetTransform();
+            g.TranslateTransform(pt.X, pt.Y);
+            g.ScaleTransform(m_zoom.X, m_zoom.Y);
+        }
+
+        /// <summary>
+        /// Sets g back to device pixels.
+        /// </summary>
+        internal void CoordinatesWorldToDevice(Graphics g)
+        {
+            g.PageUnit = GraphicsUnit.Pixel;
+            g.ResetTransform();
+        }
+
+        internal static float GetPicOffset(Graphics g, float devicePixels)
+        {
+            return Misc.DistanceDeviceToWorld(g, devicePixels);
+        }
+
+        internal static Rectangle GetFrameRect(Graphics g, Rectangle rect)
+        {
+            return Rectangle.Round(Misc.RectFWorldToDevice(g, rect));
+        }
+
+        internal static SizeF GetFrameSizeF(Graphics g, SizeF pixelSize)
+        {
+            return Misc.SizeDeviceToPage(g, pixelSize);
+        }
+
+        #endregion
+
+        #region Painting
+
+        /// <summary>
+        /// Suspends the repaints of single items until the matching EndUpdate.
+        /// </summary>
+        public void BeginUpdate()
+        {
+            m_repaint++;
+        }
+
+        /// <summary>
+        /// Ends a BeginUpdate; the last one repaints the control.
+        /// </summary>
+        public void EndUpdate()
+        {
+            if (m_repaint > 0 && --m_repaint == 0)
+            {
+                Invalidate();
+            }
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            Graphics g = e.Graphics;
+            CoordinatesDeviceToWorld(g);
+            if (m_grid.m_draw)
+            {
+                Rectangle rcWorld = GetClientRectangleInWorldCoordinates();
+                rcWorld.Inflate(1, 1);
+                m_grid.DrawPageGrid(g, rcWorld);
+            }
+            foreach (Item item in m_items)
+            {
+                if (item.m_hidden)
+                {
+                    continue;
+                }
+                Link link = item as Link;
+                if (link != null && link.m_Shadow.m_style != ShadowStyle.None)
+                {
+                    float width = Misc.DistanceDeviceToWorld(g, (link.m_drawWidth == 0) ? 1 : link.m_drawWidth);
+                    link.m_Shadow.Draw(g, link.GetPath(), false, width);
+                }
+                item.Draw(g);
+            }
+            // The primary selection is drawn last, on top of the others.
+            for (int i = m_selItems.Count - 1; i >= 0; i--)
+            {
+                Item item = m_selItems[i];
+                if (!item.m_hidden)
+                {
+                    DrawSelection(g, item, i == 0);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws the selection frame and the handles of a node, or the point handles of a link.
+        /// The primary selection has filled handles.
+        /// </summary>
+        private void DrawSelection(Graphics g, Item item, bool bPrimary)
+        {
+            if (item is Node)
+            {
+                ((Node)item).DrawSelectionFrame(g);
+            }
+            PointF[] aptHandles = GetHandleDevicePoints(g, item);
+            CoordinatesWorldToDevice(g);
+            Brush brush = bPrimary ? SystemBrushes.Highlight : SystemBrushes.Window;
+            foreach (PointF pt in aptHandles)
+            {
+                Rectangle rc = new Rectangle((int)Math.Round(pt.X) - m_selGrabSize / 2, (int)Math.Round(pt.Y) - m_selGrabSize / 2, m_selGrabSize, m_selGrabSize);
+                g.FillRectangle(brush, rc);
+                g.DrawRectangle(SystemPens.WindowText, rc);
+            }
+            CoordinatesDeviceToWorld(g);
+        }
+
+        /// <summary>
+        /// The handles of a selected item in device pixels, g being in world units: the eight
+        /// frame handles of a node, or the points of a link with the middles of its segments where
+        /// new points are allowed, in the order Link.InvalidateHandles uses.
+        /// </summary>
+        private PointF[] GetHandleDevicePoints(Graphics g, Item item)
+        {
+            PointF[] apt;
+            Node node = item as Node;
+            if (node != null)
+            {
+                // GetHandlePoints maps its result with Graphics.TransformPoints, which the
+                // libgdiplus of Mono leaves undone; given device units it returns world points on
+                // every platform, which are mapped here.
+                CoordinatesWorldToDevice(g);
+                apt = node.GetHandlePoints(g);
+                CoordinatesDeviceToWorld(g);
+                Array.Resize(ref apt, Node.HandlesNode);
+            }
+            else
+            {
+                Link link = (Link)item;
+                if (!link.m_line.NewPointsAllowed)
+                {
+                    apt = (PointF[])link.m_aptf.Clone();
+                }
+                else
+                {
+                    apt = new PointF[2 * link.m_aptf.Length - 1];
+                    for (int i = 0; i < apt.Length; i++)
+                    {
+                        apt[i] = ((i % 2) == 0) ? link.m_aptf[i / 2] : Misc.MiddlePoint(link.m_aptf[i / 2], link.m_aptf[i / 2 + 1]);
+                    }
+                }
+            }
+            for (int i = 0; i < apt.Length; i++)
+            {
+                apt[i] = Misc.PointWorldToDevice(g, apt[i]);
+            }
+            return apt;
+        }
+
+        /// <summary>
+        /// Raises DrawNode for an owner-drawn node and returns the parts the node still draws.
+        /// </summary>
+        internal NodeDrawFlags GetNodeDrawFlags(Graphics g, Node node)
+        {
+            DrawNodeEventArgs e = new DrawNodeEventArgs(g, node, (NodeDrawFlags)0x1f);
+            if (DrawNode != null)
+            {
+                DrawNode(this, e);
+            }
+            return e.Flags;
+        }
+
+        /// <summary>
+        /// Raises DrawLink for an owner-drawn link and returns the parts the link still draws.
+        /// </summary>
+        internal LinkDrawFlags GetLinkDrawFlags(Graphics g, Link link)
+        {
+            DrawLinkEventArgs e = new DrawLinkEventArgs(g, link, LinkDrawFlags.Shape | LinkDrawFlags.Arrows | LinkDrawFlags.Text);
+            if (DrawLink != null)
+            {
+                DrawLink(this, e);
+            }
+            return e.Flags;
+        }
+
+        private void zoom_Change(object sender, EventArgs e)
+        {
+            m_linkWidthWorld = LinkHitWidth / Math.Min(m_zoom.X, m_zoom.Y);
+            // Link bounds hold widths measured in device pixels, so they change with the zoom.
+            foreach (Item item in m_items)
+            {
+                if (item is Link)
+                {
+                    ((Link)item).CalcRect();
+                }
+            }
+            UpdateRect();
+            Invalidate();
+        }
+
+        private void grid_Change(object sender, EventArgs e)
+        {
+            Invalidate();
+        }
+
+        private void def_Change(object sender, EventArgs e)
+        {
+            if (DesignMode && DesignModeChange != null)
+            {
+                DesignModeChange(this, EventArgs.Empty);
+            }
+        }
+
+        #endregion
+
+        #region Hit testing
+
+        /// <summary>
+        /// The topmost visible item of the set under pt, in world units, or null.
+        /// </summary>
+        internal Item GetItemByPoint(PointF pt, ItemSet set)
+        {
+            for (int i = m_items.Count - 1; i >= 0; i--)
+            {
+                Item item = m_items[i];
+                if (!item.m_hidden && set == ItemSet.Nodes && item is Node && ((Node)item).HitTest(pt))
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+        #endregion
+
+        #region Change bookkeeping
+
+        internal int GetChangedFlag()
+        {
+            return m_nChangedFlag;
+        }
+
+        internal void IncrementChangedFlag(int delta)
+        {
+            m_nChangedFlag += delta;
+        }
+
+        internal bool IfUndoAllowed()
+        {
+            return UndoAllowed;
+        }
+
+        /// <summary>
+        /// Records a change of the selection and raises SelectionChanged for it.
+        /// </summary>
+        internal void SetSelChangedFlag(bool bChanged)
+        {
+            m_bSelChanged = bChanged;
+            if (m_bSelChanged)
+            {
+                m_bSelChanged = false;
+                if (SelectionChanged != null)
+                {
+                    SelectionChanged(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        #endregion
+
+        #region In-place edition
+
+        /// <summary>
+        /// Opens the in-place text box over the node.
+        /// </summary>
+        internal void StartEdition(Node node)
+        {
+            m_inPlaceEdition = true;
+            node.m_isEditing = true;
+            m_tbInPlace = new InPlaceTextBox(node);
+        }
+
+        /// <summary>
+        /// Closes the in-place text box; with accept, its text becomes the node's text as one undo step.
+        /// </summary>
+        internal void StopEdition(Node node, bool accept)
+        {
+            InPlaceTextBox tb = m_tbInPlace;
+            if (tb == null)
+            {
+                return;
+            }
+            m_tbInPlace = null;
+            m_inPlaceEdition = false;
+            node.m_isEditing = false;
+            string text = tb.Text;
+            Controls.Remove(tb);
+            tb.Dispose();
+            if (accept && text != node.Text)
+            {
+                node.Text = text;
+            }
+            Focus();
+        }
+
+        #endregion
+
+        #region XML
+
+        internal void WriteNodeExtraData(XmlWriter writer, Node node)
+        {
+            if (NodeExtraDataWriting != null)
+            {
+                NodeExtraDataWriting(this, new ExtraDataEventArgs(node, writer, null));
+            }
+        }
+
+        /// <summary>
+        /// Hands an element the node does not read to the host; what no handler reads is skipped.
+        /// </summary>
+        internal void ReadNodeExtraData(XmlReader reader, Node node)
+        {
+            ReadExtraData(NodeExtraDataReading, reader, node);
+        }
+
+        internal void WriteLinkExtraData(XmlWriter writer, Link link)
+        {
+            if (LinkExtraDataWriting != null)
+            {
+                LinkExtraDataWriting(this, new ExtraDataEventArgs(link, writer, null));
+            }
+        }
+
+        internal void ReadLinkExtraData(XmlReader reader, Link link)
+        {
+            ReadExtraData(LinkExtraDataReading, reader, link);
+        }
+
+        private void ReadExtraData(ExtraDataEventHandler handler, XmlReader reader, Item item)
+        {
+            if (reader.NodeType != XmlNodeType.Element)
+            {
+                return;
+            }
+            ExtraDataEventArgs e = new ExtraDataEventArgs(item, null, reader);
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+            if (!e.Handled)
+            {
+                reader.Skip();
+            }
+        }
+
+        /// <summary>
+        /// Writes a Font element holding the font in attributes.
+        /// </summary>
+        internal static void WriteXmlFont(XmlWriter writer, Font font)
+        {
+            writer.WriteStartElement("Font");
+            writer.WriteAttributeString("Name", font.Name);
+            writer.WriteAttributeString("Size", XmlConvert.ToString(font.Size));
+            writer.WriteAttributeString("Style", font.Style.ToString());
+            writer.WriteAttributeString("Unit", font.Unit.ToString());
+            writer.WriteEndElement();
+        }
+
+        /// <summary>
+        /// Reads the font of the Font element the reader is on, without moving the reader.
+        /// </summary>
+        internal static Font ReadXmlFont(XmlReader reader)
+        {
+            string name = reader.GetAttribute("Name");
+            float size = XmlConvert.ToSingle(reader.GetAttribute("Size"));
+            FontStyle style = (FontStyle)Enum.Parse(typeof(FontStyle), reader.GetAttribute("Style"), false);
+            GraphicsUnit unit = (GraphicsUnit)Enum.Parse(typeof(GraphicsUnit), reader.GetAttribute("Unit"), false);
+            return new Font(name, size, style, unit);
+        }
+
+        #endregion
+
+        #region Exception texts
+
+        internal static string GetExceptionText(ExceptionType type)
+        {
+            return m_rmResources.GetString(type.ToString());
+        }
+
+        #endregion
     }
 }

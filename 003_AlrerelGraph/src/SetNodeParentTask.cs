@@ -15,7 +15,7 @@ namespace Alrerel.Graph
 
 		internal SetNodeParentTask(Node node)
 		{
-			m_aCode = Task.Action.Parent;
+			m_aCode = Action.Parent;
 			this.Item = node;
 			this.m_itParent = node.m_fiParent;
 		}

@@ -2,6 +2,7 @@ namespace Alrerel.Graph {
     using System;
     using System.Collections;
     using System.ComponentModel;
+    using System.ComponentModel.Design;
     using System.Drawing;
     using System.IO;
     using System.Resources;
