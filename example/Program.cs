@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Alrerel.Graph;
 using DynSetExpParser;
 using MarkovChainDeal;
 
 namespace Example
 {
     /// <summary>
-    /// One entry for each library: "cutsets EXPRESSION" and "chain KEY...".
+    /// One entry for each library: "cutsets EXPRESSION", "chain KEY..." and "window".
     /// </summary>
     internal static class Program
     {
@@ -30,8 +33,68 @@ namespace Example
                 Console.WriteLine("failure probability: " + markov.ComputeOneChainResult(ltChain));
                 return 0;
             }
-            Console.Error.WriteLine("usage: Example.exe cutsets \"Y1;Y2<Y3\" | chain p1 s1");
+            if (sEntry == "window")
+            {
+                Application.Run(DiagramWindow());
+                return 0;
+            }
+            Console.Error.WriteLine("usage: Example.exe cutsets \"Y1;Y2<Y3\" | chain p1 s1 | window");
             return 2;
+        }
+
+        /// <summary>
+        /// A window hosting the control with a small diagram built in code.
+        /// </summary>
+        private static Form DiagramWindow()
+        {
+            Form form = new Form();
+            form.Text = "Alrerel.Graph";
+            form.ClientSize = new Size(640, 420);
+            QuadaRen graph = new QuadaRen();
+            graph.Dock = DockStyle.Fill;
+            form.Controls.Add(graph);
+            graph.Grid.Draw = true;
+
+            Bitmap image = new Bitmap(16, 16);
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                g.Clear(Color.Gold);
+                g.FillEllipse(Brushes.DarkRed, 3, 3, 10, 10);
+            }
+            graph.Images.Add(image);
+
+            Node pump = new Node(40, 40, 110, 50, "Pump", graph.DefNodeProp);
+            pump.FillColor = Color.LightSkyBlue;
+            pump.Shadow.Style = ShadowStyle.RightBottom;
+            Node valve = new Node(300, 40, 110, 50, "Valve", graph.DefNodeProp);
+            valve.Shape.Style = ShapeStyle.Rectangle;
+            valve.FillColor = Color.PaleGreen;
+            valve.ImageIndex = 0;
+            valve.ImagePosition = ImagePosition.LeftMiddle;
+            Node tank = new Node(300, 250, 110, 60, "Tank", graph.DefNodeProp);
+            tank.Shape.Style = ShapeStyle.StoredData;
+            tank.FillColor = Color.Khaki;
+            Node sensor = new Node(60, 260, 90, 50, "Sensor", graph.DefNodeProp);
+            sensor.Shape.Style = ShapeStyle.Decision;
+            graph.AddNode(pump);
+            graph.AddNode(valve);
+            graph.AddNode(tank);
+            graph.AddNode(sensor);
+
+            Link feed = new Link("feed");
+            feed.Line.Style = LineStyle.Bezier;
+            graph.AddLink(feed, pump, valve);
+            Link fill = new Link("fill");
+            fill.Line.Style = LineStyle.VHV;
+            fill.ArrowDst.Filled = true;
+            graph.AddLink(fill, valve, tank);
+            Link signal = new Link("signal");
+            signal.ArrowOrg.Style = ArrowStyle.Arrow;
+            signal.ArrowOrg.Size = ArrowSize.Large;
+            graph.AddLink(signal, sensor, pump);
+            Link level = tank.OutLinks.Add(sensor);
+            level.Points.Add(new PointF(240, 350));
+            return form;
         }
     }
 }
