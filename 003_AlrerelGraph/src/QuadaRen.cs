@@ -1692,7 +1692,15 @@ namespace Alrerel.Graph
         /// </summary>
         internal void AddLink2(Link link, Node org, Node dst)
         {
-            if (!m_bInteractiveEventsOnly && IfCancelAddLink(org, dst))
+            AddLink3(link, org, dst, !m_bInteractiveEventsOnly);
+        }
+
+        /// <summary>
+        /// AddLink2 with the add events raised or not.
+        /// </summary>
+        private void AddLink3(Link link, Node org, Node dst, bool bEvents)
+        {
+            if (bEvents && IfCancelAddLink(org, dst))
             {
                 return;
             }
@@ -1715,7 +1723,7 @@ namespace Alrerel.Graph
             {
                 IncrementChangedFlag(1);
             }
-            if (!m_bInteractiveEventsOnly)
+            if (bEvents)
             {
                 FireAfteAddLinkEvent(link);
             }
@@ -2023,6 +2031,13 @@ namespace Alrerel.Graph
                     DrawSelection(g, item, i == 0);
                 }
             }
+            if (m_maAction == MouseAction.NewLink && m_bActionStarted)
+            {
+                Pen pen = new Pen(SystemColors.WindowText, Misc.DistanceDeviceToWorld(g, 1f));
+                pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
+                g.DrawLine(pen, Misc.CenterPoint(m_itemDown.m_rc), m_ptLinkEnd);
+                pen.Dispose();
+            }
         }
 
         /// <summary>
@@ -2038,18 +2053,28 @@ namespace Alrerel.Graph
             PointF[] aptHandles = GetHandleDevicePoints(g, item);
             CoordinatesWorldToDevice(g);
             Brush brush = bPrimary ? SystemBrushes.Highlight : SystemBrushes.Window;
-            foreach (PointF pt in aptHandles)
+            for (int i = 0; i < aptHandles.Length; i++)
             {
+                PointF pt = aptHandles[i];
                 Rectangle rc = new Rectangle((int)Math.Round(pt.X) - m_selGrabSize / 2, (int)Math.Round(pt.Y) - m_selGrabSize / 2, m_selGrabSize, m_selGrabSize);
-                g.FillRectangle(brush, rc);
-                g.DrawRectangle(SystemPens.WindowText, rc);
+                // The centre handle of a node, which draws new links, is round.
+                if (item is Node && i == Node.HandlesNode)
+                {
+                    g.FillEllipse(brush, rc);
+                    g.DrawEllipse(SystemPens.WindowText, rc);
+                }
+                else
+                {
+                    g.FillRectangle(brush, rc);
+                    g.DrawRectangle(SystemPens.WindowText, rc);
+                }
             }
             CoordinatesDeviceToWorld(g);
         }
 
         /// <summary>
         /// The handles of a selected item in device pixels, g being in world units: the eight
-        /// frame handles of a node, or the points of a link with the middles of its segments where
+        /// frame handles of a node and its centre, or the points of a link with the middles of its segments where
         /// new points are allowed, in the order Link.InvalidateHandles uses.
         /// </summary>
         private PointF[] GetHandleDevicePoints(Graphics g, Item item)
@@ -2064,7 +2089,6 @@ namespace Alrerel.Graph
                 CoordinatesWorldToDevice(g);
                 apt = node.GetHandlePoints(g);
                 CoordinatesDeviceToWorld(g);
-                Array.Resize(ref apt, Node.HandlesNode);
             }
             else
             {
@@ -2165,6 +2189,476 @@ namespace Alrerel.Graph
 
         #endregion
 
+        #region Mouse editing
+
+        /// <summary>
+        /// What a press of the left button started.
+        /// </summary>
+        private enum MouseAction
+        {
+            None,
+            Move,
+            Resize,
+            Stretch,
+            NewLink
+        }
+
+        private MouseAction m_maAction = MouseAction.None;
+        /// <summary>
+        /// True once the mouse has moved far enough for the action to change the diagram.
+        /// </summary>
+        private bool m_bActionStarted;
+        private bool m_bMouseTracking;
+        private Item m_itemDown;
+        private Point m_ptDown;
+        private PointF m_ptDownWorld;
+        /// <summary>
+        /// The handle dragged: a node's frame handle, or the index of a link's point.
+        /// </summary>
+        private int m_nHandle;
+        /// <summary>
+        /// True when the dragged link handle is the middle of a segment, where a point is inserted.
+        /// </summary>
+        private bool m_bNewPoint;
+        private RectangleF m_rcStart;
+        private ArrayList m_alMoved = new ArrayList();
+        /// <summary>
+        /// The end of the line shown while a new link is drawn, in world units.
+        /// </summary>
+        private PointF m_ptLinkEnd;
+
+        private PointF DeviceToWorld(Point pt)
+        {
+            Point ptScroll = ScrollPosition;
+            return new PointF((pt.X + ptScroll.X) / m_zoom.X, (pt.Y + ptScroll.Y) / m_zoom.Y);
+        }
+
+        private PointF Snap(PointF pt)
+        {
+            return m_grid.m_snap ? m_grid.Adjust(pt) : pt;
+        }
+
+        /// <summary>
+        /// The topmost visible item under pt, in world units, or null.
+        /// </summary>
+        private Item GetItemAt(PointF pt)
+        {
+            for (int i = m_items.Count - 1; i >= 0; i--)
+            {
+                Item item = m_items[i];
+                if (!item.m_hidden && ((item is Node) ? ((Node)item).HitTest(pt) : ((Link)item).HitTest(pt)))
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Finds the handle of a selected item under the device point pt; the primary selection
+        /// is tried first.
+        /// </summary>
+        private bool GetHandleAt(Point pt, out Item itemHit, out int nHandle)
+        {
+            Graphics g = CreateGraphics();
+            CoordinatesDeviceToWorld(g);
+            try
+            {
+                foreach (Item item in m_selItems)
+                {
+                    PointF[] apt = GetHandleDevicePoints(g, item);
+                    for (int i = 0; i < apt.Length; i++)
+                    {
+                        if (Math.Abs(apt[i].X - pt.X) <= m_selGrabSize / 2 + 1 && Math.Abs(apt[i].Y - pt.Y) <= m_selGrabSize / 2 + 1)
+                        {
+                            itemHit = item;
+                            nHandle = i;
+                            return true;
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                g.Dispose();
+            }
+            itemHit = null;
+            nHandle = -1;
+            return false;
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            if (e.Button != MouseButtons.Left)
+            {
+                return;
+            }
+            Focus();
+            m_bMouseTracking = true;
+            m_bActionStarted = false;
+            m_maAction = MouseAction.None;
+            m_ptDown = e.Location;
+            m_ptDownWorld = DeviceToWorld(e.Location);
+            Item item;
+            int nHandle;
+            if (GetHandleAt(e.Location, out item, out nHandle))
+            {
+                m_itemDown = item;
+                Node node = item as Node;
+                if (node != null)
+                {
+                    // The eight frame handles resize; the centre one draws a new link.
+                    if (nHandle < Node.HandlesNode && (node.m_xSizeable || node.m_ySizeable))
+                    {
+                        m_maAction = MouseAction.Resize;
+                        m_nHandle = nHandle;
+                        m_rcStart = node.m_rc;
+                    }
+                    else if (nHandle == Node.HandlesNode && node.m_outLinkable)
+                    {
+                        m_maAction = MouseAction.NewLink;
+                        m_ptLinkEnd = m_ptDownWorld;
+                    }
+                }
+                else
+                {
+                    Link link = (Link)item;
+                    m_bNewPoint = link.m_line.NewPointsAllowed && (nHandle % 2) == 1;
+                    m_nHandle = link.m_line.NewPointsAllowed ? (nHandle + 1) / 2 : nHandle;
+                    if (link.m_stretchable && !(m_bNewPoint && link.m_rigid))
+                    {
+                        m_maAction = MouseAction.Stretch;
+                    }
+                }
+                return;
+            }
+            item = GetItemAt(m_ptDownWorld);
+            m_itemDown = item;
+            bool bAdd = (ModifierKeys & (Keys.Control | Keys.Shift)) != Keys.None;
+            if (item == null)
+            {
+                if (!bAdd)
+                {
+                    m_selItems.Clear();
+                }
+                return;
+            }
+            if (bAdd)
+            {
+                item.Selected = !item.m_selected;
+                return;
+            }
+            if (!item.m_selected)
+            {
+                m_selItems.Clear();
+                item.Selected = true;
+            }
+            if (item is Node && item.m_selected)
+            {
+                m_maAction = MouseAction.Move;
+                m_rcStart = item.m_rc;
+            }
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (m_maAction == MouseAction.None)
+            {
+                return;
+            }
+            PointF pt = DeviceToWorld(e.Location);
+            if (!m_bActionStarted)
+            {
+                Size szDrag = SystemInformation.DragSize;
+                if (Math.Abs(e.X - m_ptDown.X) < szDrag.Width && Math.Abs(e.Y - m_ptDown.Y) < szDrag.Height)
+                {
+                    return;
+                }
+                m_bActionStarted = true;
+                StartAction();
+            }
+            switch (m_maAction)
+            {
+                case MouseAction.Move:
+                    MoveSelection(pt);
+                    break;
+                case MouseAction.Resize:
+                    ResizeNode(pt);
+                    break;
+                case MouseAction.Stretch:
+                    StretchLink(Snap(pt));
+                    break;
+                case MouseAction.NewLink:
+                    m_ptLinkEnd = pt;
+                    Invalidate();
+                    break;
+            }
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (e.Button == MouseButtons.Left && m_bActionStarted)
+            {
+                PointF pt = DeviceToWorld(e.Location);
+                switch (m_maAction)
+                {
+                    case MouseAction.Move:
+                    case MouseAction.Resize:
+                        foreach (Item item in m_items)
+                        {
+                            item.m_drag = false;
+                        }
+                        UpdateRect();
+                        IncrementChangedFlag(1);
+                        m_undo.EndActionInternal();
+                        break;
+                    case MouseAction.Stretch:
+                        EndStretch(Snap(pt));
+                        break;
+                    case MouseAction.NewLink:
+                        Invalidate();
+                        Node dst = GetItemByPoint(pt, ItemSet.Nodes) as Node;
+                        Node org = (Node)m_itemDown;
+                        if (dst != null && dst.m_inLinkable && !org.IsOriginOf(dst))
+                        {
+                            AddLink3(new Link(m_deflink), org, dst, true);
+                        }
+                        break;
+                }
+            }
+            m_maAction = MouseAction.None;
+            m_bActionStarted = false;
+            m_bMouseTracking = false;
+            if (m_bSelChanged)
+            {
+                SetSelChangedFlag(true);
+            }
+        }
+
+        /// <summary>
+        /// A double-click on a node whose LabelEdit is set opens its in-place text box.
+        /// </summary>
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            Node node = GetItemAt(DeviceToWorld(e.Location)) as Node;
+            if (node != null && node.m_labelEdit)
+            {
+                node.BeginEdit();
+            }
+        }
+
+        /// <summary>
+        /// Records for undo what a move, a resize or a stretch is about to change.
+        /// </summary>
+        private void StartAction()
+        {
+            switch (m_maAction)
+            {
+                case MouseAction.Move:
+                    m_undo.BeginActionInternal(Action.NodeMove);
+                    m_alMoved.Clear();
+                    foreach (Item item in m_selItems)
+                    {
+                        Node node = item as Node;
+                        if (node != null && (node.m_xMoveable || node.m_yMoveable) && !node.IfDockable())
+                        {
+                            m_alMoved.Add(node);
+                        }
+                    }
+                    SubmitMoveTasks(m_alMoved, Action.NodeMove);
+                    break;
+                case MouseAction.Resize:
+                    m_undo.BeginActionInternal(Action.NodeResize);
+                    m_alMoved.Clear();
+                    m_alMoved.Add(m_itemDown);
+                    SubmitMoveTasks(m_alMoved, Action.NodeResize);
+                    break;
+                case MouseAction.Stretch:
+                    Link link = (Link)m_itemDown;
+                    if (UndoAllowed)
+                    {
+                        m_undo.SubmitTask(new StretchLinkTask(link));
+                    }
+                    link.m_aptf2 = (PointF[])link.m_aptf.Clone();
+                    if (m_bNewPoint)
+                    {
+                        link.InvalidateHandles();
+                        link.m_aptf = link.InsetOnePoint(m_ptDownWorld, m_nHandle - 1);
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The nodes first, then their links, so undo puts the links' points back last and
+        /// exactly. A link whose two nodes both move is dragged whole.
+        /// </summary>
+        private void SubmitMoveTasks(ArrayList alNodes, Action code)
+        {
+            ArrayList alLinks = new ArrayList();
+            foreach (Node node in alNodes)
+            {
+                if (UndoAllowed)
+                {
+                    m_undo.SubmitTask(new NodeMoveTask(node, code));
+                }
+                foreach (Link link in node.m_aLinks)
+                {
+                    if (!alLinks.Contains(link))
+                    {
+                        alLinks.Add(link);
+                        link.m_drag = code == Action.NodeMove && alNodes.Contains(link.m_org) && alNodes.Contains(link.m_dst);
+                    }
+                }
+            }
+            if (UndoAllowed)
+            {
+                foreach (Link link in alLinks)
+                {
+                    m_undo.SubmitTask(link.m_drag ? (Task)new LinkMoveTask(link) : new LinkPositionTask(link));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Moves the moving nodes so that the pressed node follows the mouse, on the grid when it
+        /// snaps.
+        /// </summary>
+        private void MoveSelection(PointF pt)
+        {
+            PointF ptTarget = Snap(new PointF(m_rcStart.X + pt.X - m_ptDownWorld.X, m_rcStart.Y + pt.Y - m_ptDownWorld.Y));
+            PointF ptLocation = m_itemDown.m_rc.Location;
+            PointF offset = new PointF(ptTarget.X - ptLocation.X, ptTarget.Y - ptLocation.Y);
+            // Node.Move marks the links it drags whole, so none moves twice in one step.
+            foreach (Item item in m_items)
+            {
+                item.m_flag = false;
+            }
+            foreach (Node node in m_alMoved)
+            {
+                // A node does not leave the graph area, which starts at 0,0.
+                node.m_aa = node.m_xMoveable && node.m_rc.X + offset.X >= 0f;
+                node.m_ab = node.m_yMoveable && node.m_rc.Y + offset.Y >= 0f;
+                node.Move(offset);
+                if (node.m_ccChildren.Count > 0)
+                {
+                    node.DockChildren();
+                }
+                UpdateRect2(node.GetShadowRect());
+            }
+        }
+
+        /// <summary>
+        /// Moves the sides of the pressed node that its handle holds, as far as XSizeable and
+        /// YSizeable allow.
+        /// </summary>
+        private void ResizeNode(PointF pt)
+        {
+            Node node = (Node)m_itemDown;
+            // Handles 0-2 are on the top side, 5-7 on the bottom, 0, 3 and 5 on the left, 2, 4
+            // and 7 on the right.
+            bool bLeft = node.m_xSizeable && (m_nHandle == 0 || m_nHandle == 3 || m_nHandle == 5);
+            bool bRight = node.m_xSizeable && (m_nHandle == 2 || m_nHandle == 4 || m_nHandle == 7);
+            bool bTop = node.m_ySizeable && m_nHandle <= 2;
+            bool bBottom = node.m_ySizeable && m_nHandle >= 5;
+            // The moved sides follow the mouse from where it was pressed, on the grid when it
+            // snaps, and stay in the graph area.
+            PointF ptSide = new PointF((bLeft ? m_rcStart.Left : m_rcStart.Right) + pt.X - m_ptDownWorld.X,
+                (bTop ? m_rcStart.Top : m_rcStart.Bottom) + pt.Y - m_ptDownWorld.Y);
+            ptSide = Snap(new PointF(Math.Max(ptSide.X, 0f), Math.Max(ptSide.Y, 0f)));
+            float left = bLeft ? ptSide.X : m_rcStart.Left;
+            float right = bRight ? ptSide.X : m_rcStart.Right;
+            float top = bTop ? ptSide.Y : m_rcStart.Top;
+            float bottom = bBottom ? ptSide.Y : m_rcStart.Bottom;
+            node.SetRect2(RectangleF.FromLTRB(Math.Min(left, right), Math.Min(top, bottom), Math.Max(left, right), Math.Max(top, bottom)));
+            if (node.m_ccChildren.Count > 0)
+            {
+                node.DockChildren();
+            }
+        }
+
+        /// <summary>
+        /// Moves the dragged point of the link, keeping orthogonal and database links in shape.
+        /// </summary>
+        private void StretchLink(PointF pt)
+        {
+            Link link = (Link)m_itemDown;
+            link.InvalidateItem();
+            link.InvalidateHandles();
+            PointF ptOld = link.m_aptf[m_nHandle];
+            bool bEnd = m_nHandle == 0 || m_nHandle == link.m_aptf.Length - 1;
+            if (link.m_line.m_style == LineStyle.Database)
+            {
+                link.UpdateDatabaseLinks(pt, m_nHandle);
+            }
+            else if (link.m_line.HVStyle)
+            {
+                link.UpdateVHLink(pt, m_nHandle);
+            }
+            else if (link.m_line.m_orthogonalDynamic && bEnd)
+            {
+                link.UpdateDynaLink(pt, m_nHandle);
+            }
+            else
+            {
+                link.m_aptf[m_nHandle] = pt;
+                link.MoveChildrenNodes((pt.X - ptOld.X) / 2f, (pt.Y - ptOld.Y) / 2f, m_nHandle - 1);
+            }
+            if (link.m_line.m_style == LineStyle.Database || link.m_line.HVStyle)
+            {
+                link.UpdateChildrenFromParent();
+            }
+            link.CalcRect();
+            UpdateRect2(link.m_rcSeg);
+            link.InvalidateItem();
+            link.InvalidateHandles();
+        }
+
+        /// <summary>
+        /// Ends a stretch. An end dropped on another node whose links may start or end there is
+        /// joined to it; an end that is not adjustable, or one outside a node it must stay inside,
+        /// goes back onto its node's outline.
+        /// </summary>
+        private void EndStretch(PointF pt)
+        {
+            Link link = (Link)m_itemDown;
+            link.InvalidateItem();
+            Node node = GetItemByPoint(pt, ItemSet.Nodes) as Node;
+            if (m_nHandle == 0)
+            {
+                if (node != null && node != link.m_org && node.m_outLinkable && !link.m_dst.IsDestinationOf(node))
+                {
+                    link.SetOrg2(node);
+                }
+                else if (!link.m_adjustOrg || node != link.m_org && link.m_csConnectionStyleOrg == ConnectionStyle.Inside)
+                {
+                    link.CalcLinkTips(true, false);
+                }
+            }
+            else if (m_nHandle == link.m_aptf.Length - 1)
+            {
+                if (node != null && node != link.m_dst && node.m_inLinkable && !link.m_org.IsOriginOf(node))
+                {
+                    link.SetDst2(node);
+                }
+                else if (!link.m_adjustDst || node != link.m_dst && link.m_csConnectionStyleDst == ConnectionStyle.Inside)
+                {
+                    link.CalcLinkTips(false, true);
+                }
+            }
+            link.m_aptf2 = null;
+            link.CalcRect();
+            link.Invalidate(false);
+            UpdateRect();
+            IncrementChangedFlag(1);
+        }
+
+        #endregion
+
         #region Change bookkeeping
 
         internal int GetChangedFlag()
@@ -2183,12 +2677,13 @@ namespace Alrerel.Graph
         }
 
         /// <summary>
-        /// Records a change of the selection and raises SelectionChanged for it.
+        /// Records a change of the selection and raises SelectionChanged for it, once for a whole
+        /// mouse action when the mouse made it.
         /// </summary>
         internal void SetSelChangedFlag(bool bChanged)
         {
             m_bSelChanged = bChanged;
-            if (m_bSelChanged)
+            if (m_bSelChanged && !m_bMouseTracking)
             {
                 m_bSelChanged = false;
                 if (SelectionChanged != null)
