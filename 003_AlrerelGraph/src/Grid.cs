@@ -60,9 +60,9 @@ namespace Alrerel.Graph
             }
             this.m_size = size;
             // Only the exact text of bool.TrueString counts as true. Anything else gives false.
-            this.m_snap = (parts[0].Split(new[] { '=' })[1].Trim() ==
+            this.m_draw = (parts[0].Split(new[] { '=' })[1].Trim() ==
                            bool.TrueString);
-            this.m_draw = (parts[1].Split(new[] { '=' })[1].Trim() ==
+            this.m_snap = (parts[1].Split(new[] { '=' })[1].Trim() ==
                            bool.TrueString);
             // The style name must match an enum member with the same case.
             this.m_style = (GridStyle)

@@ -2685,7 +2685,7 @@ namespace Alrerel.Graph
                             this.m_bRemoveChildren = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             continue;
-                        case "Shadle":
+                        case "Shadow":
                             this.m_Shadow.ReadXml(reader);
                             continue;
                         case "FillColor":
@@ -2788,7 +2788,7 @@ namespace Alrerel.Graph
                             continue;
                         case "Url":
                             this.m_sUrl = reader.ReadElementContentAsString();
-                            break;                        
+                            continue;
                         case "Font":
                             this.m_font = QuadaRen.ReadXmlFont(reader);
                             reader.Read();
@@ -2798,7 +2798,7 @@ namespace Alrerel.Graph
                             continue;
                         case "TextLayoutMode":
                             m_nTextLayoutMode = reader.ReadElementContentAsInt();
-                            break;                        
+                            continue;
                     }
                 }
                 // Elements this switch does not consume are handed to the graph, which must

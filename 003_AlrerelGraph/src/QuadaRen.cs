@@ -123,7 +123,7 @@ namespace Alrerel.Graph
             this.m_af = af;
             this.m_canUndoRedo = true;
             this.m_undoSize = 0;
-            this.m_groupCode = Action.AdjustOrg;
+            this.m_groupCode = Action.None;
             this.m_index = -1;
             this.m_groupIndex = 0;
             this.m_inActionGroupExternal = false;
@@ -453,12 +453,16 @@ namespace Alrerel.Graph
         }
 
         /// <summary>
-        /// The base returns AdjustOrg whatever m_aCode holds. Tasks that set only m_aCode, without
-        /// overriding this, therefore all report AdjustOrg.
+        /// The code of the group when it has one, else the task's own m_aCode, as the overrides
+        /// do with their fixed codes.
         /// </summary>
         internal virtual Action GetCode()
         {
-            return Action.AdjustOrg;
+            if (this.m_groupCode > 0)
+            {
+                return this.m_groupCode;
+            }
+            return this.m_aCode;
         }
 
         internal Action GetGroupCode()
@@ -1450,12 +1454,14 @@ namespace Alrerel.Graph
             get { return m_zoom; }
             set
             {
-                if (value != null && !m_zoom.Equals(value))
+                if (value != null && !m_zoom.Equals(value) && !IfCancelUpdating("Zoom", m_zoom, value))
                 {
+                    Zoom old = m_zoom;
                     m_zoom.Change -= new Zoom.ChangeEventHandler(zoom_Change);
                     m_zoom = value;
                     m_zoom.Change += new Zoom.ChangeEventHandler(zoom_Change);
                     zoom_Change(m_zoom, EventArgs.Empty);
+                    FireUpdated("Zoom", old, value);
                 }
             }
         }
@@ -1469,12 +1475,14 @@ namespace Alrerel.Graph
             get { return m_grid; }
             set
             {
-                if (value != null && value != m_grid)
+                if (value != null && value != m_grid && !IfCancelUpdating("Grid", m_grid, value))
                 {
+                    Grid old = m_grid;
                     m_grid.Change -= new Grid.ChangeEventHandler(grid_Change);
                     m_grid = value;
                     m_grid.Change += new Grid.ChangeEventHandler(grid_Change);
                     Invalidate();
+                    FireUpdated("Grid", old, value);
                 }
             }
         }
@@ -1488,10 +1496,12 @@ namespace Alrerel.Graph
             get { return m_jsJumpSize; }
             set
             {
-                if (m_jsJumpSize != value)
+                if (m_jsJumpSize != value && !IfCancelUpdating("JumpSize", m_jsJumpSize, value))
                 {
+                    JumpSize old = m_jsJumpSize;
                     m_jsJumpSize = value;
                     Invalidate();
+                    FireUpdated("JumpSize", old, value);
                 }
             }
         }
@@ -1505,10 +1515,12 @@ namespace Alrerel.Graph
             get { return m_rcRoundedCornerSize; }
             set
             {
-                if (m_rcRoundedCornerSize != value)
+                if (m_rcRoundedCornerSize != value && !IfCancelUpdating("RoundedCornerSize", m_rcRoundedCornerSize, value))
                 {
+                    RoundedCornerSize old = m_rcRoundedCornerSize;
                     m_rcRoundedCornerSize = value;
                     Invalidate();
+                    FireUpdated("RoundedCornerSize", old, value);
                 }
             }
         }
@@ -2308,6 +2320,299 @@ namespace Alrerel.Graph
             FontStyle style = (FontStyle)Enum.Parse(typeof(FontStyle), reader.GetAttribute("Style"), false);
             GraphicsUnit unit = (GraphicsUnit)Enum.Parse(typeof(GraphicsUnit), reader.GetAttribute("Unit"), false);
             return new Font(name, size, style, unit);
+        }
+
+        public delegate void BeforeReadXMLNodeEventHandler(object sender, BeforeReadXMLNodeEventArgs e);
+        public delegate void BeforeReadXMLLinkEventHandler(object sender, BeforeReadXMLLinkEventArgs e);
+
+        /// <summary>
+        /// Raised before each node is read from XML; a handler may set the node to read into.
+        /// </summary>
+        public event BeforeReadXMLNodeEventHandler BeforeReadXMLNode;
+        /// <summary>
+        /// Raised before each link is read from XML; a handler may set the link to read into.
+        /// </summary>
+        public event BeforeReadXMLLinkEventHandler BeforeReadXMLLink;
+
+        /// <summary>
+        /// Writes the diagram as a Graph element: the default node and link, the nodes, then the
+        /// links. Nodes are numbered by their place in Nodes and links after them in z-order;
+        /// links and parents refer to these numbers. The changed count starts again from zero.
+        /// </summary>
+        public void WriteXml(XmlWriter writer)
+        {
+            int nIndex = 0;
+            foreach (Item item in m_nodes)
+            {
+                item.m_nIndex = nIndex++;
+            }
+            foreach (Item item in m_items)
+            {
+                if (item is Link)
+                {
+                    item.m_nIndex = nIndex++;
+                }
+            }
+            writer.WriteStartElement("Graph");
+            m_defnode.WriteXml(writer);
+            m_deflink.WriteXml(writer);
+            foreach (Node node in m_nodes)
+            {
+                Item parent = node.m_fiParent;
+                node.m_nParentIndex = (parent != null && parent.m_af == this) ? parent.m_nIndex : -1;
+                node.WriteXml(writer);
+            }
+            foreach (Item item in m_items)
+            {
+                Link link = item as Link;
+                if (link != null)
+                {
+                    link.m_nOrgIndex = ((Item)link.m_org).m_nIndex;
+                    link.m_nDstIndex = ((Item)link.m_dst).m_nIndex;
+                    link.WriteXml(writer);
+                }
+            }
+            writer.WriteEndElement();
+            m_nChangedFlag = 0;
+        }
+
+        /// <summary>
+        /// Replaces the diagram with the Graph element that WriteXml wrote. The reader must ignore
+        /// whitespace (XmlReaderSettings.IgnoreWhitespace), because the readers of the items stop
+        /// at the first node that is not an element. Loading is no undoable change: it clears
+        /// the undo history and the changed count.
+        /// </summary>
+        public void ReadXml(XmlReader reader)
+        {
+            bool bSkipUndo = m_undo.SkipUndo;
+            m_undo.SkipUndo = true;
+            BeginUpdate();
+            m_nodes.Clear();
+            // The file leaves out what equals the defaults, so reading starts from them.
+            m_defnode.Reset();
+            m_deflink.Reset();
+            reader.MoveToContent();
+            reader.ReadStartElement("Graph");
+            m_defnode.ReadXml(reader);
+            m_deflink.ReadXml(reader);
+            Hashtable htItems = new Hashtable();
+            while (reader.IsStartElement("Node"))
+            {
+                BeforeReadXMLNodeEventArgs e = new BeforeReadXMLNodeEventArgs(null, m_defnode);
+                if (BeforeReadXMLNode != null)
+                {
+                    BeforeReadXMLNode(this, e);
+                }
+                Node node = (e.Node != null) ? e.Node : new Node(m_defnode);
+                // The node hands the elements it does not know to this control through m_af.
+                node.m_af = this;
+                node.ReadXml(reader);
+                node.m_af = null;
+                AddNode(node);
+                htItems[((Item)node).m_nIndex] = node;
+            }
+            while (reader.IsStartElement("Link"))
+            {
+                BeforeReadXMLLinkEventArgs e = new BeforeReadXMLLinkEventArgs(null, m_deflink);
+                if (BeforeReadXMLLink != null)
+                {
+                    BeforeReadXMLLink(this, e);
+                }
+                Link link = (e.Link != null) ? e.Link : new Link(m_deflink);
+                link.m_af = this;
+                link.ReadXml(reader);
+                link.m_org = (Node)htItems[link.m_nOrgIndex];
+                link.m_dst = (Node)htItems[link.m_nDstIndex];
+                // The file holds the inner points and only the ends that are adjustable; the
+                // other ends go back onto the outlines of their nodes.
+                ArrayList alPoints = new ArrayList(link.m_alLinkPointList);
+                if (!link.m_adjustOrg)
+                {
+                    alPoints.Insert(0, PointF.Empty);
+                }
+                if (!link.m_adjustDst)
+                {
+                    alPoints.Add(PointF.Empty);
+                }
+                link.m_aptf = (PointF[])alPoints.ToArray(typeof(PointF));
+                link.CalcLinkTips(!link.m_adjustOrg, !link.m_adjustDst);
+                AddLinkToGraph(link);
+                link.CalcRect();
+                UpdateRect2(link.m_rcSeg);
+                htItems[link.m_nIndex] = link;
+            }
+            reader.ReadEndElement();
+            foreach (Node node in m_nodes)
+            {
+                if (node.m_nParentIndex != -1)
+                {
+                    node.SetParent((Item)htItems[node.m_nParentIndex]);
+                }
+            }
+            m_undo.SkipUndo = bSkipUndo;
+            m_undo.Clear();
+            m_nChangedFlag = 0;
+            EndUpdate();
+        }
+
+        #endregion
+
+        #region Undo and redo
+
+        /// <summary>
+        /// Undoes the last change, or the last group of changes, as one step.
+        /// </summary>
+        public void Undo()
+        {
+            m_undo.Undo();
+        }
+
+        /// <summary>
+        /// Makes again the last step that was undone.
+        /// </summary>
+        public void Redo()
+        {
+            m_undo.Redo();
+        }
+
+        public bool CanUndo()
+        {
+            return m_undo.CanUndo();
+        }
+
+        public bool CanRedo()
+        {
+            return m_undo.CanRedo();
+        }
+
+        /// <summary>
+        /// What Undo would undo: the code of the step's group, or of its change; None when nothing.
+        /// </summary>
+        [Browsable(false)]
+        public Action UndoCode
+        {
+            get { return m_undo.UndoCode; }
+        }
+
+        /// <summary>
+        /// What Redo would make again: the code of the step's group, or of its change; None when
+        /// nothing.
+        /// </summary>
+        [Browsable(false)]
+        public Action RedoCode
+        {
+            get { return m_undo.RedoCode; }
+        }
+
+        /// <summary>
+        /// Opens a group of changes that undo and redo take as one step, until EndAction. The
+        /// codes 1 to 999 are the control's own, so code must be 0 or less, or 1000 or more.
+        /// </summary>
+        /// <exception cref="IndexOutOfRangeException">The code lies between 1 and 999.</exception>
+        public void BeginAction(int code)
+        {
+            m_undo.BeginAction(code);
+        }
+
+        /// <summary>
+        /// Closes the group that BeginAction opened; it counts as one change.
+        /// </summary>
+        public void EndAction()
+        {
+            m_undo.EndAction();
+        }
+
+        /// <summary>
+        /// How many changes the history keeps; 0 or less keeps them all.
+        /// </summary>
+        [Category("Behavior"), DefaultValue(0)]
+        public int UndoSize
+        {
+            get { return m_undo.UndoSize; }
+            set { m_undo.UndoSize = value; }
+        }
+
+        /// <summary>
+        /// Whether changes are recorded for undo; switching it off clears the history.
+        /// </summary>
+        [Category("Behavior"), DefaultValue(true)]
+        public bool CanUndoRedo
+        {
+            get { return m_undo.CanUndoRedo; }
+            set { m_undo.CanUndoRedo = value; }
+        }
+
+        /// <summary>
+        /// The changes since the diagram was last written or read, undone ones counted back; not
+        /// zero when the diagram has changed.
+        /// </summary>
+        [Browsable(false)]
+        public int ChangedCount
+        {
+            get { return m_nChangedFlag; }
+        }
+
+        #endregion
+
+        #region Graph analysis
+
+        /// <summary>
+        /// True when no cycle joins the logical nodes, links taken either way; self links aside.
+        /// </summary>
+        public bool IsAcyclicGraph()
+        {
+            return m_connect.IsAcyclicGraph();
+        }
+
+        /// <summary>
+        /// True when the connected part of the node, links taken either way, holds a cycle.
+        /// </summary>
+        public bool IsCycle(Node node)
+        {
+            return m_connect.IsCycle(node);
+        }
+
+        /// <summary>
+        /// True when no cycle runs through the logical nodes from origins to destinations; self
+        /// links aside.
+        /// </summary>
+        public bool IsDirectedAcyclicGraph()
+        {
+            return m_connect.IsDirectedAcyclicGraph();
+        }
+
+        #endregion
+
+        #region Property updates
+
+        public delegate void UpdatingEventHandler(object sender, UpdatingEventArgs e);
+        public delegate void UpdatedEventHandler(object sender, UpdatedEventArgs e);
+
+        /// <summary>
+        /// Raised before a property of the control changes; setting Cancel.Cancel keeps the old value.
+        /// </summary>
+        public event UpdatingEventHandler Updating;
+        /// <summary>
+        /// Raised after a property of the control has changed.
+        /// </summary>
+        public event UpdatedEventHandler Updated;
+
+        private bool IfCancelUpdating(string name, object oldValue, object newValue)
+        {
+            UpdatingEventArgs e = new UpdatingEventArgs(name, oldValue, newValue);
+            if (Updating != null)
+            {
+                Updating(this, e);
+            }
+            return e.Cancel.Cancel;
+        }
+
+        private void FireUpdated(string name, object oldValue, object newValue)
+        {
+            if (Updated != null)
+            {
+                Updated(this, new UpdatedEventArgs(name, oldValue, newValue));
+            }
         }
 
         #endregion
