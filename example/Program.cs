@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using System.Xml;
 using Alrerel.Graph;
 using DynSetExpParser;
 using MarkovChainDeal;
@@ -53,6 +54,8 @@ namespace Example
             QuadaRen graph = new QuadaRen();
             graph.Dock = DockStyle.Fill;
             form.Controls.Add(graph);
+            form.MainMenuStrip = DiagramMenu(graph);
+            form.Controls.Add(form.MainMenuStrip);
             graph.Grid.Draw = true;
 
             Bitmap image = new Bitmap(16, 16);
@@ -95,6 +98,56 @@ namespace Example
             Link level = tank.OutLinks.Add(sensor);
             level.Points.Add(new PointF(240, 350));
             return form;
+        }
+
+        /// <summary>
+        /// The host's menu: open and save the diagram as XML, undo and redo.
+        /// </summary>
+        private static MenuStrip DiagramMenu(QuadaRen graph)
+        {
+            ToolStripMenuItem file = new ToolStripMenuItem("File");
+            file.DropDownItems.Add("Open...", null, (s, e) => AskFile(new OpenFileDialog(), name =>
+            {
+                // The control's readers need a reader that skips whitespace.
+                using (XmlReader reader = XmlReader.Create(name, new XmlReaderSettings { IgnoreWhitespace = true }))
+                {
+                    graph.ReadXml(reader);
+                }
+            }));
+            file.DropDownItems.Add("Save...", null, (s, e) => AskFile(new SaveFileDialog(), name =>
+            {
+                using (XmlWriter writer = XmlWriter.Create(name, new XmlWriterSettings { Indent = true }))
+                {
+                    graph.WriteXml(writer);
+                }
+            }));
+            ToolStripMenuItem edit = new ToolStripMenuItem("Edit");
+            ToolStripItem undo = edit.DropDownItems.Add("Undo", null, (s, e) => graph.Undo());
+            ToolStripItem redo = edit.DropDownItems.Add("Redo", null, (s, e) => graph.Redo());
+            edit.DropDownOpening += (s, e) =>
+            {
+                undo.Enabled = graph.CanUndo();
+                redo.Enabled = graph.CanRedo();
+            };
+            MenuStrip menu = new MenuStrip();
+            menu.Items.Add(file);
+            menu.Items.Add(edit);
+            return menu;
+        }
+
+        /// <summary>
+        /// Asks for a diagram file with the dialog and hands its name to use, unless cancelled.
+        /// </summary>
+        private static void AskFile(FileDialog dialog, Action<string> use)
+        {
+            using (dialog)
+            {
+                dialog.Filter = "Diagrams (*.xml)|*.xml";
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    use(dialog.FileName);
+                }
+            }
         }
     }
 }
