@@ -2475,11 +2475,17 @@ namespace Alrerel.Graph
             m_undo.Redo();
         }
 
+        /// <summary>
+        /// Whether there is a step to undo.
+        /// </summary>
         public bool CanUndo()
         {
             return m_undo.CanUndo();
         }
 
+        /// <summary>
+        /// Whether there is an undone step to make again.
+        /// </summary>
         public bool CanRedo()
         {
             return m_undo.CanRedo();
@@ -2589,7 +2595,8 @@ namespace Alrerel.Graph
         public delegate void UpdatedEventHandler(object sender, UpdatedEventArgs e);
 
         /// <summary>
-        /// Raised before a property of the control changes; setting Cancel.Cancel keeps the old value.
+        /// Raised before Zoom, Grid, JumpSize or RoundedCornerSize changes; setting Cancel.Cancel
+        /// keeps the old value.
         /// </summary>
         public event UpdatingEventHandler Updating;
         /// <summary>
