@@ -100,8 +100,17 @@ namespace Tests
             graph.Drag(40, 30, 90, 80);
 
             Assert.Equal(new RectangleF(60, 60, 60, 40), n1.Rect);
-            Assert.NotEqual(ptEnd, link.Points[0]);
-            Assert.True(link.Points[0].X > 60 && link.Points[0].Y > 60);
+            PointF ptMoved = link.Points[0];
+            Assert.True(ptMoved.X > 60 && ptMoved.Y > 60);
+
+            Assert.Equal(Alrerel.Graph.Action.NodeMove, graph.UndoCode);
+            graph.Undo();
+            Assert.Equal(new RectangleF(10, 10, 60, 40), n1.Rect);
+            Assert.Equal(ptEnd, link.Points[0]);
+
+            graph.Redo();
+            Assert.Equal(new RectangleF(60, 60, 60, 40), n1.Rect);
+            Assert.Equal(ptMoved, link.Points[0]);
         }
 
         [Fact]
@@ -127,6 +136,8 @@ namespace Tests
             graph.Drag(73, 53, 103, 73);
 
             Assert.Equal(new RectangleF(10, 10, 90, 60), n1.Rect);
+            graph.Undo();
+            Assert.Equal(new RectangleF(10, 10, 60, 40), n1.Rect);
         }
 
         [Fact]

@@ -60,6 +60,7 @@ namespace Tests
             Link l2 = nodes[1].OutLinks.Add(nodes[2]);
             l2.AdjustDst = true;
             l2.Points[l2.Points.Count - 1] = new PointF(320, 30);
+            Link l3 = nodes[2].OutLinks.Add(nodes[0]);
 
             QuadaRen loaded = GraphTests.NewGraph();
             GraphTests.AddNodes(loaded, 1);
@@ -83,11 +84,13 @@ namespace Tests
             Assert.Same(back[0], back[2].Parent);
 
             Link[] links = loaded.Items.OfType<Link>().ToArray();
-            Assert.Equal(2, links.Length);
+            Assert.Equal(3, links.Length);
             Assert.Same(supplied, links[0]);
             Assert.Same(back[0], links[0].Org);
             Assert.Same(back[1], links[0].Dst);
             Assert.Same(back[2], links[1].Dst);
+            Assert.Same(back[0], links[2].Dst);
+            Assert.Equal(l3.Points.Cast<PointF>(), links[2].Points.Cast<PointF>());
             Assert.Equal(l1.Points.Cast<PointF>(), links[0].Points.Cast<PointF>());
             Assert.Equal(l2.Points.Cast<PointF>(), links[1].Points.Cast<PointF>());
             Assert.Equal(ArrowStyle.Arrow, links[0].ArrowOrg.Style);

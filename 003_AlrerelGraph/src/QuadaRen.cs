@@ -2919,8 +2919,9 @@ namespace Alrerel.Graph
                 link.m_org = (Node)htItems[link.m_nOrgIndex];
                 link.m_dst = (Node)htItems[link.m_nDstIndex];
                 // The file holds the inner points and only the ends that are adjustable; the
-                // other ends go back onto the outlines of their nodes.
-                ArrayList alPoints = new ArrayList(link.m_alLinkPointList);
+                // other ends go back onto the outlines of their nodes. An empty Link element
+                // holds no points.
+                ArrayList alPoints = (link.m_alLinkPointList != null) ? new ArrayList(link.m_alLinkPointList) : new ArrayList();
                 if (!link.m_adjustOrg)
                 {
                     alPoints.Insert(0, PointF.Empty);
