@@ -172,6 +172,26 @@ namespace Tests
         }
 
         [Fact]
+        public void RemoveAtAndClearOfTheItemsAndTheSelectionActOnTheGraph()
+        {
+            QuadaRen graph = NewGraph();
+            Node[] nodes = AddNodes(graph, 3);
+            nodes[0].OutLinks.Add(nodes[1]);
+            nodes[1].Selected = true;
+            nodes[2].Selected = true;
+
+            graph.SelectedItems.RemoveAt(0);
+            Assert.False(nodes[1].Selected);
+            graph.SelectedItems.Clear();
+            Assert.False(nodes[2].Selected);
+
+            graph.Items.RemoveAt(0);
+            Assert.Equal(new Item[] { nodes[1], nodes[2] }, graph.Items.Cast<Item>());
+            graph.Items.Clear();
+            Assert.Empty(graph.Items);
+        }
+
+        [Fact]
         public void OutOfAreaAndNegativeWidthRaiseTheResourceText()
         {
             QuadaRen graph = NewGraph();

@@ -80,6 +80,32 @@ namespace Tests
         }
 
         [Fact]
+        public void TheGridTheImagesAndTheHandlesOfTheSelectionAreDrawn()
+        {
+            QuadaRen graph = GraphTests.NewGraph();
+            graph.Grid = new Grid(true, false, GridStyle.Lines, Color.Red, new Size(15, 15));
+            Bitmap image = new Bitmap(16, 16);
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                g.Clear(Color.Blue);
+            }
+            graph.Images.Add(image);
+            Node node = new Node(200, 100, 60, 40);
+            node.ImageIndex = 0;
+            node.ImagePosition = ImagePosition.CenterMiddle;
+            graph.AddNode(node);
+            node.Selected = true;
+
+            Bitmap bmp = Render(graph);
+
+            Assert.True(IsRed(bmp, 15, 37));
+            Assert.False(IsRed(bmp, 22, 37));
+            Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(224, 126).ToArgb());
+            // The bottom-right handle sits half a handle outside the corner.
+            Assert.Equal(SystemColors.Highlight.ToArgb(), bmp.GetPixel(263, 143).ToArgb());
+        }
+
+        [Fact]
         public void BringIntoViewScrollsAFarNodeIntoTheClientArea()
         {
             QuadaRen graph = GraphTests.NewGraph();
