@@ -172,8 +172,8 @@ namespace Alrerel.Graph
 		}
 
 		/// <summary>
-		/// Maps a rectangle from world coordinates to device pixels with the current transform,
-		/// page unit and page scale of g. The top-left and bottom-right corners are mapped, so a
+		/// Maps a rectangle from world coordinates to device pixels with the current transform and
+		/// page scale of g. The top-left and bottom-right corners are mapped, so a
 		/// rectangle given with a negative width or height keeps its orientation.
 		/// </summary>
 		internal static RectangleF RectFWorldToDevice(Graphics g, RectangleF rc)
@@ -218,60 +218,24 @@ namespace Alrerel.Graph
 		}
 
 		/// <summary>
-		/// Returns the page size (in g's page unit and page scale, before the world transform) of
-		/// a size given in device pixels.
+		/// Returns the page size (before the world transform) of a size given in device pixels.
 		/// </summary>
 		internal static SizeF SizeDeviceToPage(Graphics g, SizeF size)
 		{
-			SizeF scale = GetPageToDeviceScale(g);
-			return new SizeF(size.Width / scale.Width, size.Height / scale.Height);
+			return new SizeF(size.Width / g.PageScale, size.Height / g.PageScale);
 		}
 
 		/// <summary>
 		/// Returns the matrix that maps world coordinates to device pixels: g's world transform
-		/// followed by the page transform. It is built here because Graphics.TransformPoints is not
+		/// followed by the page transform, which is the page scale alone because the control sets
+		/// its Graphics to pixel units. It is built here because Graphics.TransformPoints is not
 		/// implemented by the libgdiplus that Mono uses (it leaves the points unchanged).
 		/// </summary>
 		private static Matrix GetWorldToDevice(Graphics g)
 		{
-			SizeF scale = GetPageToDeviceScale(g);
 			Matrix mx = g.Transform;
-			mx.Scale(scale.Width, scale.Height, MatrixOrder.Append);
+			mx.Scale(g.PageScale, g.PageScale, MatrixOrder.Append);
 			return mx;
-		}
-
-		/// <summary>
-		/// Returns the device pixels per page unit along x and y, from g's page unit, page scale
-		/// and resolution. World, Display and Pixel count one pixel per unit, as on a screen.
-		/// </summary>
-		private static SizeF GetPageToDeviceScale(Graphics g)
-		{
-			float fX;
-			float fY;
-			switch (g.PageUnit)
-			{
-				case GraphicsUnit.Point:
-					fX = g.DpiX / 72f;
-					fY = g.DpiY / 72f;
-					break;
-				case GraphicsUnit.Inch:
-					fX = g.DpiX;
-					fY = g.DpiY;
-					break;
-				case GraphicsUnit.Document:
-					fX = g.DpiX / 300f;
-					fY = g.DpiY / 300f;
-					break;
-				case GraphicsUnit.Millimeter:
-					fX = g.DpiX / 25.4f;
-					fY = g.DpiY / 25.4f;
-					break;
-				default:
-					fX = 1;
-					fY = 1;
-					break;
-			}
-			return new SizeF(fX * g.PageScale, fY * g.PageScale);
 		}
 
 		/// <summary>

@@ -2188,10 +2188,18 @@ namespace Alrerel.Graph
         /// </summary>
         internal Item GetItemByPoint(PointF pt, ItemSet set)
         {
+            return (set == ItemSet.Nodes) ? GetItemAt(pt, true) : null;
+        }
+
+        /// <summary>
+        /// The topmost visible node, or node or link, under pt in world units, or null.
+        /// </summary>
+        private Item GetItemAt(PointF pt, bool bNodesOnly)
+        {
             for (int i = m_items.Count - 1; i >= 0; i--)
             {
                 Item item = m_items[i];
-                if (!item.m_hidden && set == ItemSet.Nodes && item is Node && ((Node)item).HitTest(pt))
+                if (!item.m_hidden && ((item is Node) ? ((Node)item).HitTest(pt) : !bNodesOnly && ((Link)item).HitTest(pt)))
                 {
                     return item;
                 }
@@ -2248,22 +2256,6 @@ namespace Alrerel.Graph
         private PointF Snap(PointF pt)
         {
             return m_grid.m_snap ? m_grid.Adjust(pt) : pt;
-        }
-
-        /// <summary>
-        /// The topmost visible item under pt, in world units, or null.
-        /// </summary>
-        private Item GetItemAt(PointF pt)
-        {
-            for (int i = m_items.Count - 1; i >= 0; i--)
-            {
-                Item item = m_items[i];
-                if (!item.m_hidden && ((item is Node) ? ((Node)item).HitTest(pt) : ((Link)item).HitTest(pt)))
-                {
-                    return item;
-                }
-            }
-            return null;
         }
 
         /// <summary>
@@ -2345,7 +2337,7 @@ namespace Alrerel.Graph
                 }
                 return;
             }
-            item = GetItemAt(m_ptDownWorld);
+            item = GetItemAt(m_ptDownWorld, false);
             m_itemDown = item;
             bool bAdd = (ModifierKeys & (Keys.Control | Keys.Shift)) != Keys.None;
             if (item == null)
@@ -2456,7 +2448,7 @@ namespace Alrerel.Graph
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {
             base.OnMouseDoubleClick(e);
-            Node node = GetItemAt(DeviceToWorld(e.Location)) as Node;
+            Node node = GetItemAt(DeviceToWorld(e.Location), false) as Node;
             if (node != null && node.m_labelEdit)
             {
                 node.BeginEdit();
