@@ -163,6 +163,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TheLinkableAndChildrenFlagsUndoAndRedo()
+        {
+            QuadaRen graph = GraphTests.NewGraph();
+            Node[] nodes = GraphTests.AddNodes(graph, 2);
+            Link link = nodes[0].OutLinks.Add(nodes[1]);
+            nodes[0].InLinkable = false;
+            nodes[0].OutLinkable = false;
+            nodes[0].RemoveChildren = !nodes[0].RemoveChildren;
+            link.HighlightChildren = !link.HighlightChildren;
+            bool[] changed = { false, false, nodes[0].RemoveChildren, link.HighlightChildren };
+
+            for (int i = 0; i < 4; i++)
+            {
+                graph.Undo();
+            }
+            Assert.Equal(changed.Select(b => !b), new[] { nodes[0].InLinkable, nodes[0].OutLinkable, nodes[0].RemoveChildren, link.HighlightChildren });
+            for (int i = 0; i < 4; i++)
+            {
+                graph.Redo();
+            }
+            Assert.Equal(changed, new[] { nodes[0].InLinkable, nodes[0].OutLinkable, nodes[0].RemoveChildren, link.HighlightChildren });
+        }
+
+        [Fact]
         public void AGroupedActionUndoesInOneStep()
         {
             QuadaRen graph = GraphTests.NewGraph();

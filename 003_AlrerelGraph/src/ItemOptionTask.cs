@@ -23,6 +23,8 @@ namespace Alrerel.Graph
 			case Action.OwnerDraw: this.bFlag = this.Item.m_ownerDraw; break;
 			case Action.Selectable: this.bFlag = this.Item.m_selectable; break;
 			case Action.Hidden: this.bFlag = this.Item.m_hidden; break;
+			case Action.RemoveChildren: this.bFlag = this.Item.m_bRemoveChildren; break;
+			case Action.HighlightChildren: this.bFlag = this.Item.m_bHighlightChildren; break;
 			}
 		}
 
@@ -59,7 +61,20 @@ namespace Alrerel.Graph
 			case Action.Hidden:
 				bTemp = this.Item.m_hidden;
 				this.Item.m_hidden = this.bFlag;
-				// Only hidden repaints, because it changes what is drawn.
+				// Hidden repaints, because it changes what is drawn.
+				this.m_iItem.InvalidateItem();
+				this.bFlag = bTemp;
+				return;
+
+			case Action.RemoveChildren:
+				bTemp = this.Item.m_bRemoveChildren;
+				this.Item.m_bRemoveChildren = this.bFlag;
+				this.bFlag = bTemp;
+				return;
+
+			case Action.HighlightChildren:
+				bTemp = this.Item.m_bHighlightChildren;
+				this.Item.m_bHighlightChildren = this.bFlag;
 				this.m_iItem.InvalidateItem();
 				this.bFlag = bTemp;
 				return;

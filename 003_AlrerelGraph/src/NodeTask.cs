@@ -300,13 +300,13 @@ namespace Alrerel.Graph
 				break;
 
 			case Action.InLinkable:
-				oldFlag = m_node.InLinkable;
-				m_node.InLinkable = m_oldValue;
+				oldFlag = m_node.m_inLinkable;
+				m_node.m_inLinkable = m_oldValue;
 				break;
 
 			case Action.OutLinkable:
-				oldFlag = m_node.OutLinkable;
-				m_node.OutLinkable = m_oldValue;
+				oldFlag = m_node.m_outLinkable;
+				m_node.m_outLinkable = m_oldValue;
 				break;
 
 			case Action.LabelEdit:
