@@ -29,13 +29,13 @@ namespace Tests
                 OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x1, y1, 0));
             }
 
-            public void Click(int x, int y)
+            public new void Click(int x, int y)
             {
                 Down(x, y);
                 OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
             }
 
-            public void DoubleClick(int x, int y)
+            public new void DoubleClick(int x, int y)
             {
                 OnMouseDoubleClick(new MouseEventArgs(MouseButtons.Left, 2, x, y, 0));
             }
