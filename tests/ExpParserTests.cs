@@ -34,6 +34,7 @@ namespace Tests
             Assert.Equal(new[] { "Y2<Y1", "Y1<Y2" }, CutSets("Y1;Y2"));
             Assert.Equal(new[] { "Y2<Y1<Y3", "Y1<Y2<Y3" }, CutSets("[Y1;Y2]<Y3"));
             Assert.Equal(new[] { "Y1", "Y2" }, CutSets("[Y1]+[Y2]"));
+            Assert.Equal(new[] { "Y1", "Y2<Y3" }, CutSets("Y1+Y2<Y3"));
         }
 
         [Fact]
@@ -72,8 +73,9 @@ namespace Tests
         [Fact]
         public void MinimalCutSetsDropTheRepeatedOnes()
         {
-            Assert.Equal(new[] { "Y1<Y2", "Y1<Y2" }, CutSets("Y1+Y1<Y2"));
-            Assert.Equal(new[] { "Y1<Y2" }, new ExpParser().GetMinSeqCutSetListFromBinTree("Y1+Y1<Y2"));
+            Assert.Equal(new[] { "Y1<Y2", "Y1<Y2" }, CutSets("Y1<Y2+Y1<Y2"));
+            Assert.Equal(new[] { "Y1<Y2" }, new ExpParser().GetMinSeqCutSetListFromBinTree("Y1<Y2+Y1<Y2"));
+            Assert.Equal(new[] { "Y1", "Y12" }, new ExpParser().GetMinSeqCutSetListFromBinTree("Y1+Y12"));
         }
 
         [Fact]
@@ -85,8 +87,8 @@ namespace Tests
         [Fact]
         public void AnEmptyFirstPairLeavesNoLeadingPlus()
         {
-            Assert.Equal(new[] { "Y2<Y1" }, CutSets("Y1+Y2<Y1"));
-            Assert.Equal(new[] { "Y1<Y2", "Y2<Y1" }, CutSets("Y1+Y2;Y1"));
+            Assert.Equal(new[] { "Y2<Y1" }, CutSets("[Y1+Y2]<Y1"));
+            Assert.Equal(new[] { "Y1<Y2", "Y2<Y1" }, CutSets("[Y1+Y2];Y1"));
         }
 
         [Fact]

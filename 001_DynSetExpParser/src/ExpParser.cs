@@ -83,7 +83,7 @@ namespace DynSetExpParser
                     ch = m_sExpStr[m_nCurrStrIndex];
                     // Operator characters end a pending operand; a pending operand is returned and
                     // the index is left on the operator, so the operator is the next token.
-                    if ((ch == '(') || (ch == ')') || (ch == ';') || (ch == '['))
+                    if ((ch == '(') || (ch == ')') || (ch == ';') || (ch == '[') || (ch == '+'))
                     {
                         int nTokenLen = m_nCurrStrIndex - nOldCurrStrIndex;
                         if (nTokenLen > 0)
@@ -114,8 +114,7 @@ namespace DynSetExpParser
                         }
                     }
 
-                    // Any other character, including '+', just extends the operand; so "Y1+Y2"
-                    // comes back as one token unless an operator from the lists above splits it.
+                    // Any other character just extends the operand.
                     ++m_nCurrStrIndex;
                     // At end of input, the trailing operand is returned.
                     if (m_nCurrStrIndex == nExpStrLen)
@@ -1213,17 +1212,16 @@ namespace DynSetExpParser
                 stlRightOrderList[0] = sTempCutString;
                 if (sLeftMarkString != sLastElem)
                 {
-                    // Uses the first element's name, as above, not this element's.
-                    if (m_htSparePartMainPartList.ContainsKey(sFirModelString))
+                    if (m_htSparePartMainPartList.ContainsKey(sLeftMarkString))
                     {
-                        stSparePartMainPart = (ParserSparePartData)m_htSparePartMainPartList[sFirModelString];
+                        stSparePartMainPart = (ParserSparePartData)m_htSparePartMainPartList[sLeftMarkString];
                         lstSparePartMainPart = stSparePartMainPart.ltMainPartList;
                     }
                     else
                     {
-                        lstSparePartMainPart = GetMainPartList(sFirModelString);
+                        lstSparePartMainPart = GetMainPartList(sLeftMarkString);
                         stSparePartMainPart.ltMainPartList = lstSparePartMainPart;
-                        m_htSparePartMainPartList.Add(sFirModelString, stSparePartMainPart);
+                        m_htSparePartMainPartList.Add(sLeftMarkString, stSparePartMainPart);
                     }
                     sTempCutString = sLeftMarkString + "@";
                 }
@@ -1465,7 +1463,8 @@ namespace DynSetExpParser
                 for (j = i + 1; j < nListCount; j++)
                 {
                     sCutStrTemp = lstOriCutList[j];
-                    int nIfIndex = sCutStrTemp.IndexOf(sCutStr);
+                    // Matched at the '<' boundaries, so "Y1" is not found in "Y12<Y3".
+                    int nIfIndex = ("<" + sCutStrTemp + "<").IndexOf("<" + sCutStr + "<");
                     if (nIfIndex >= 0)
                     {
                         lstIndex.Add(i);
