@@ -62,6 +62,13 @@ namespace Tests
             Assert.Equal(3, l3.Points.Count);
             Assert.Equal(new PointF(20, 120), l3.Points[1]);
             Assert.Same(graph, n1.FlowGraph);
+
+            Node label = new Node(120, 60, 40, 20, "label", graph.DefNodeProp);
+            graph.AddNode(label);
+            label.Parent = l1;
+            label.Dock = DockStyle.Top;
+            Assert.Same(l1, label.Parent);
+            Assert.Equal(DockStyle.Top, label.Dock);
         }
 
         [Fact]

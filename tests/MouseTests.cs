@@ -111,6 +111,9 @@ namespace Tests
             graph.Redo();
             Assert.Equal(new RectangleF(60, 60, 60, 40), n1.Rect);
             Assert.Equal(ptMoved, link.Points[0]);
+
+            n1.MoveToSpecLoc(new PointF(20, 150));
+            Assert.Equal(new RectangleF(20, 150, 60, 40), n1.Rect);
         }
 
         [Fact]

@@ -1,4 +1,7 @@
+using System;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using Alrerel.Graph;
 using Xunit;
 
@@ -103,6 +106,33 @@ namespace Tests
             Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(224, 126).ToArgb());
             // The bottom-right handle sits half a handle outside the corner.
             Assert.Equal(SystemColors.Highlight.ToArgb(), bmp.GetPixel(263, 143).ToArgb());
+        }
+
+        [Fact]
+        public void AnImageGivenByUrlIsDrawnAndAUrlThatFailsKeepsIt()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "alrerel-graph-test.png");
+            using (Bitmap image = new Bitmap(16, 16))
+            {
+                using (Graphics g = Graphics.FromImage(image))
+                {
+                    g.Clear(Color.Blue);
+                }
+                image.Save(path, ImageFormat.Png);
+            }
+            QuadaRen graph = GraphTests.NewGraph();
+            string url = new Uri(path).AbsoluteUri;
+            graph.Images.Add(url);
+            Node node = new Node(200, 100, 60, 40);
+            node.ImageIndex = 0;
+            node.ImagePosition = ImagePosition.CenterMiddle;
+            graph.AddNode(node);
+
+            Assert.ThrowsAny<Exception>(() => graph.Images[0].Url = new Uri(path + ".missing").AbsoluteUri);
+
+            Assert.Equal(url, graph.Images[0].Url);
+            Assert.Equal(Color.Blue.ToArgb(), Render(graph).GetPixel(224, 126).ToArgb());
+            File.Delete(path);
         }
 
         [Fact]

@@ -39,6 +39,7 @@ namespace Tests
         {
             QuadaRen graph = GraphTests.NewGraph();
             graph.DefNodeProp.FillColor = Color.Yellow;
+            graph.DefNodeProp.ImagePosition = ImagePosition.LeftMiddle;
             Node[] nodes = new Node[3];
             for (int i = 0; i < 3; i++)
             {
@@ -57,6 +58,7 @@ namespace Tests
             l1.Points.Add(new PointF(120, 200));
             l1.ArrowOrg.Style = ArrowStyle.Arrow;
             l1.ArrowDst.Filled = true;
+            l1.Line.DoubleLine = true;
             Link l2 = nodes[1].OutLinks.Add(nodes[2]);
             l2.AdjustDst = true;
             l2.Points[l2.Points.Count - 1] = new PointF(320, 30);
@@ -66,7 +68,10 @@ namespace Tests
             GraphTests.AddNodes(loaded, 1);
             Link supplied = new Link();
             loaded.BeforeReadXMLLink += (s, e) => e.Link = (e.Link == null && supplied.FlowGraph == null) ? supplied : null;
-            Load(loaded, Save(graph));
+            string xml = Save(graph);
+            Assert.Contains("<DefaultLink />", xml);
+            Assert.DoesNotContain("GradientColor", xml);
+            Load(loaded, xml);
 
             Assert.Equal(3, loaded.Nodes.Count);
             Node[] back = loaded.Nodes.Cast<Node>().ToArray();
@@ -77,6 +82,7 @@ namespace Tests
                 Assert.Equal(nodes[i].FillColor.ToArgb(), back[i].FillColor.ToArgb());
             }
             Assert.Equal(Color.Yellow.ToArgb(), back[0].FillColor.ToArgb());
+            Assert.Equal(ImagePosition.LeftMiddle, loaded.DefNodeProp.ImagePosition);
             Assert.Equal(ShadowStyle.RightBottom, back[0].Shadow.Style);
             Assert.Equal("pump", back[0].Text);
             Assert.Equal("http://example.org", back[1].Url);
@@ -95,6 +101,7 @@ namespace Tests
             Assert.Equal(l2.Points.Cast<PointF>(), links[1].Points.Cast<PointF>());
             Assert.Equal(ArrowStyle.Arrow, links[0].ArrowOrg.Style);
             Assert.True(links[0].ArrowDst.Filled);
+            Assert.True(links[0].Line.DoubleLine);
             Assert.False(loaded.CanUndo());
             Assert.Equal(0, loaded.ChangedCount);
         }
@@ -260,9 +267,9 @@ namespace Tests
         }
 
         [Fact]
-        public void TheGridTextConvertsBackToTheGrid()
+        public void TheGridAndShadowTextsConvertBack()
         {
-            Grid grid = new Grid(true, false, GridStyle.Lines, Color.Blue, new Size(20, 10));
+            Grid grid = new Grid(true, false, GridStyle.Lines, Color.FromArgb(10, 20, 30), new Size(20, 10));
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Grid));
 
             Grid back = (Grid)converter.ConvertFromString(converter.ConvertToString(grid));
@@ -271,6 +278,66 @@ namespace Tests
             Assert.False(back.Snap);
             Assert.Equal(GridStyle.Lines, back.Style);
             Assert.Equal(new Size(20, 10), back.Size);
+            Assert.Equal(Color.FromArgb(10, 20, 30), back.Color);
+
+            Shadow shadow = new Shadow(ShadowStyle.LeftTop, Color.FromArgb(128, 40, 50, 60), new Size(3, 2));
+            converter = TypeDescriptor.GetConverter(typeof(Shadow));
+            Shadow shadowBack = (Shadow)converter.ConvertFromString(converter.ConvertToString(shadow));
+            Assert.Equal(Color.FromArgb(128, 40, 50, 60), shadowBack.Color);
+            Assert.Equal(new Size(3, 2), shadowBack.Size);
+        }
+
+        [Fact]
+        public void ClonesKeepEverySetting()
+        {
+            DefLink deflink = new DefLink();
+            deflink.Shadow.Style = ShadowStyle.RightTop;
+            deflink.HighlightChildren = false;
+            deflink.RemoveChildren = false;
+            deflink.ConnectionStyleOrg = ConnectionStyle.Inside;
+            deflink.Line.DoubleLine = true;
+            DefLink deflinkCopy = (DefLink)deflink.Clone();
+            Assert.Equal(ShadowStyle.RightTop, deflinkCopy.Shadow.Style);
+            Assert.NotSame(deflink.Shadow, deflinkCopy.Shadow);
+            Assert.False(deflinkCopy.HighlightChildren);
+            Assert.False(deflinkCopy.RemoveChildren);
+            Assert.Equal(ConnectionStyle.Inside, deflinkCopy.ConnectionStyleOrg);
+            Assert.True(deflinkCopy.Line.DoubleLine);
+
+            DefNode defnode = new DefNode();
+            defnode.Dock = DockStyle.Top;
+            defnode.HighlightChildren = !defnode.HighlightChildren;
+            DefNode defnodeCopy = (DefNode)defnode.Clone();
+            Assert.Equal(DockStyle.Top, defnodeCopy.Dock);
+            Assert.Equal(defnode.HighlightChildren, defnodeCopy.HighlightChildren);
+        }
+
+        [Fact]
+        public void AShapeOrShadowThatANodeGotOutsideTheGraphStillUndoes()
+        {
+            QuadaRen graph = GraphTests.NewGraph();
+            Node node = GraphTests.AddNodes(graph, 1)[0];
+            Node copy = (Node)node.Clone();
+            Node made = new Node(200, 10, 60, 40);
+            made.Shape = new Shape(ShapeStyle.Decision, ShapeOrientation.so_0);
+            made.Shadow = new Shadow(ShadowStyle.RightBottom, Color.Gray, new Size(4, 4));
+            graph.AddNode(copy);
+            graph.AddNode(made);
+
+            copy.Shape.Style = ShapeStyle.Rectangle;
+            Assert.Equal(Action.Shape, graph.UndoCode);
+            copy.Shadow.Style = ShadowStyle.LeftTop;
+            Assert.Equal(Action.Shadow, graph.UndoCode);
+            made.Shape.Style = ShapeStyle.Rectangle;
+            made.Shadow.Style = ShadowStyle.LeftTop;
+            for (int i = 0; i < 4; i++)
+            {
+                graph.Undo();
+            }
+            Assert.Equal(node.Shape.Style, copy.Shape.Style);
+            Assert.Equal(node.Shadow.Style, copy.Shadow.Style);
+            Assert.Equal(ShapeStyle.Decision, made.Shape.Style);
+            Assert.Equal(ShadowStyle.RightBottom, made.Shadow.Style);
         }
     }
 }

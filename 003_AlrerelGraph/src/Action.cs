@@ -92,6 +92,7 @@ namespace Alrerel.Graph
 		Shape = 67,
 		TextMargin = 68,
 		ConnectionStyleOrg = 69,
-		ConnectionStyleDst = 70
+		ConnectionStyleDst = 70,
+		CustomEndCap = 71
 	}
 }

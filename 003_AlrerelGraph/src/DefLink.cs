@@ -24,8 +24,8 @@ namespace Alrerel.Graph
 	}
 
 	/// <summary>
-	/// The Font, the Line and the three Arrows are cloned, so edits to the copy do not reach this
-	/// instance. The CustomLineCap objects are copied by reference and stay shared between both.
+	/// The Font, the Line, the Shadow and the three Arrows are cloned, so edits to the copy do not
+	/// reach this instance. The CustomLineCap objects are copied by reference and stay shared between both.
 	/// The copy starts with no Change subscribers.
 	/// </summary>
 	public object Clone()
@@ -62,6 +62,12 @@ namespace Alrerel.Graph
 		l.m_url = this.m_url;
 
         l.m_tpmTextPosMode = this.m_tpmTextPosMode;
+		l.m_leppLinkEndPoiPosMode = this.m_leppLinkEndPoiPosMode;
+		l.m_shadow = (Shadow)this.m_shadow.Clone();
+		l.m_bHighlightChildren = this.m_bHighlightChildren;
+		l.m_bRemoveChildren = this.m_bRemoveChildren;
+		l.m_csConnectionStyleOrg = this.m_csConnectionStyleOrg;
+		l.m_csConnectionStyleDst = this.m_csConnectionStyleDst;
 
 		return l;
 	}
@@ -157,6 +163,8 @@ namespace Alrerel.Graph
         m_leppLinkEndPoiPosMode = YtLinkEndPoiPosMode.YtAnyPoint;
 
 		m_shadow = new Shadow();
+		m_bHighlightChildren = true;
+		m_bRemoveChildren = true;
 
 		OnChange(System.EventArgs.Empty);
 	}
@@ -1127,6 +1135,12 @@ namespace Alrerel.Graph
             // current value. WriteXml leaves out most settings that equal their default, so the
             // result depends on the values this instance held before the call. Fields are assigned
             // directly, so no Change is raised while reading.
+            // An empty element, written when every setting is at its default, holds nothing more.
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
             reader.ReadStartElement();
 
             // Maps each element name that WriteXml writes to a branch of the switch below. A name

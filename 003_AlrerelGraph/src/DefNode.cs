@@ -77,6 +77,10 @@ namespace Alrerel.Graph
             defnode.m_text = m_text;
             defnode.m_tooltip = m_tooltip;
             defnode.m_url = m_url;
+            defnode.m_dsDock = m_dsDock;
+            defnode.m_asAttachmentStyle = m_asAttachmentStyle;
+            defnode.m_bHighlightChildren = m_bHighlightChildren;
+            defnode.m_bRemoveChildren = m_bRemoveChildren;
 
             return defnode;
 
@@ -150,7 +154,7 @@ namespace Alrerel.Graph
             m_textColor = SystemColors.WindowText;
             m_drawColor = SystemColors.WindowText;
             m_fillColor = SystemColors.Window;
-            m_gradientColor = SystemColors.Control;
+            m_gradientColor = SystemColors.Window;
             m_gradientMode = LinearGradientMode.BackwardDiagonal;
             m_dashStyle = DashStyle.Solid;
             m_drawWidth = 1;
@@ -325,6 +329,7 @@ namespace Alrerel.Graph
 
             if (m_autoSize != AutoSize.None) writer.WriteElementString("AutoSize", m_autoSize.ToString());
             if (m_alignment != Alignment.CenterMIDDLE) writer.WriteElementString("Alignment", m_alignment.ToString());
+            if (m_imagePosition != ImagePosition.RelativeToText) writer.WriteElementString("ImagePosition", m_imagePosition.ToString());
             if (m_drawWidth != 1) writer.WriteElementString("DrawWidth", m_drawWidth.ToString());
             if (m_dashStyle != DashStyle.Solid) writer.WriteElementString("DashStyle", m_dashStyle.ToString());
             if (m_asAttachmentStyle != AttachmentStyle.Item) writer.WriteElementString("AttachmentStyle", m_asAttachmentStyle.ToString());
@@ -399,6 +404,11 @@ namespace Alrerel.Graph
         /// </summary>
         public void ReadXml(XmlReader reader) {
 
+            // An empty element, written when every value is at its default, holds nothing more.
+            if (reader.IsEmptyElement) {
+                reader.Read();
+                return;
+            }
             reader.ReadStartElement();
 
             #region Hashtable

@@ -67,7 +67,15 @@ namespace Alrerel.Graph
             // The style name must match an enum member with the same case.
             this.m_style = (GridStyle)
                            Enum.Parse(typeof(GridStyle), parts[2].Trim(), false);
-            this.m_color = Color.FromName(parts[3].Trim());
+            // ToString writes a colour with no name as "[R,G,B]".
+            var colorText = parts[3].Trim();
+            if (colorText.StartsWith("["))
+            {
+                var rgb = colorText.Substring(1, colorText.Length - 2).Split(new[] { ',' });
+                this.m_color = Color.FromArgb(Convert.ToInt32(rgb[0]), Convert.ToInt32(rgb[1]), Convert.ToInt32(rgb[2]));
+            }
+            else
+                this.m_color = Color.FromName(colorText);
         }
 
         public Grid(bool draw, bool snap, GridStyle style,

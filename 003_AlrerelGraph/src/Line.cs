@@ -78,7 +78,9 @@ namespace Alrerel.Graph
 
 		public object Clone( )
 		{
-			return new Line( m_style, m_orthogonalDynamic, m_roundedCorner );
+			Line line = new Line( m_style, m_orthogonalDynamic, m_roundedCorner );
+			line.m_bDoubleLine = m_bDoubleLine;
+			return line;
 		}
 
 		internal bool Equals( object obj )
@@ -88,7 +90,8 @@ namespace Alrerel.Graph
 				Line line = (Line)obj;
 				if ( m_style == line.m_style && 
 					m_orthogonalDynamic == line.m_orthogonalDynamic && 
-					m_roundedCorner == line.m_roundedCorner )
+					m_roundedCorner == line.m_roundedCorner &&
+					m_bDoubleLine == line.m_bDoubleLine )
 					return true;
 			}
 			return false;
@@ -101,7 +104,8 @@ namespace Alrerel.Graph
 		{
 			return ( m_style == LineStyle.Polyline && 
 					!m_orthogonalDynamic && 
-					!m_roundedCorner );
+					!m_roundedCorner &&
+					!m_bDoubleLine );
 		}
 
 		internal void Reset( )
@@ -109,6 +113,7 @@ namespace Alrerel.Graph
 			m_style = LineStyle.Polyline;
 			m_orthogonalDynamic = false;
 			m_roundedCorner = false;
+			m_bDoubleLine = false;
 		}
 
 		public override string ToString( )

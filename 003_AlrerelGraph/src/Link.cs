@@ -858,7 +858,8 @@ namespace Alrerel.Graph
 				if (m_leppLinkEndPoiPosMode != value)
 				{
 					m_leppLinkEndPoiPosMode = value;
-					m_af.IncrementChangedFlag(1) ;
+					if (Existing)
+						m_af.IncrementChangedFlag(1) ;
 				}
 			}
 		}

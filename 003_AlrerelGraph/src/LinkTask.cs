@@ -276,7 +276,7 @@ namespace Alrerel.Graph
 			if (m_groupCode > 0)
 				return m_groupCode;
 
-			return Action.CustomStartCap;
+			return Action.CustomEndCap;
 		}
 
 		public override void Redo()

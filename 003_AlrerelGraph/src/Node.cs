@@ -500,13 +500,15 @@ namespace Alrerel.Graph
         internal void CloneProperties(Node node)
         {
             // The shape and shadow are cloned, so editing the copy never changes the original's
-            // shape or shadow object.
+            // shape or shadow object; the copies report their changes to this node.
             this.m_rc = new RectangleF(node.RC.Location, node.RC.Size);
             this.m_hidden = node.m_hidden;
             this.m_transparent = node.m_transparent;
             this.m_gradient = node.m_gradient;
             this.m_labelEdit = node.m_labelEdit;
             this.m_shape = (Shape)node.m_shape.Clone();
+            this.m_shape.BeforeChange += new Shape.BeforeChangeEventHandler(this.shape_BeforeChange);
+            this.m_shape.AfterChange += new Shape.AfterChangeEventHandler(this.shape_AfterChange);
             this.m_dashStyle = node.m_dashStyle;
             this.m_drawWidth = node.m_drawWidth;
             this.m_autoSize = node.m_autoSize;
@@ -534,6 +536,8 @@ namespace Alrerel.Graph
             this.m_logical = node.m_logical;
             this.m_textMargin = node.m_textMargin;
             this.m_Shadow = (Shadow)node.m_Shadow.Clone();
+            this.m_Shadow.BeforeChange += new Shadow.BeforeChangeEventHandler(this.shadow_BeforeChange);
+            this.m_Shadow.AfterChange += new Shadow.AfterChangeEventHandler(this.shadow_AfterChange);
             this.m_dashStyle = node.m_dashStyle;
             this.m_drawWidth = node.m_drawWidth;
             this.m_drawColor = node.m_drawColor;
@@ -2430,7 +2434,7 @@ namespace Alrerel.Graph
             this.m_dsDockStyle = style;
             // Changing the dock re-lays out all siblings, because each docked child consumes space
             // that later siblings then lose.
-            if ((this.m_asAttachmentStyle == Alrerel.Graph.AttachmentStyle.Item) && (this.m_fiParent != null))
+            if ((this.m_asAttachmentStyle == Alrerel.Graph.AttachmentStyle.Item) && (this.m_fiParent is Node))
             {
                 ((Node)this.m_fiParent).DockChildren();
             }
@@ -2443,7 +2447,7 @@ namespace Alrerel.Graph
         internal void SetAttachmentStyle(Alrerel.Graph.AttachmentStyle style)
         {
             this.m_asAttachmentStyle = style;
-            if ((this.m_asAttachmentStyle == Alrerel.Graph.AttachmentStyle.Item) && (this.m_fiParent != null))
+            if ((this.m_asAttachmentStyle == Alrerel.Graph.AttachmentStyle.Item) && (this.m_fiParent is Node))
             {
                 ((Node)this.m_fiParent).DockChildren();
             }
@@ -2993,7 +2997,7 @@ namespace Alrerel.Graph
         }
         public void MoveToSpecLoc(PointF ptNewPos)
         {
-            Move(ptNewPos);
+            Move(new PointF(ptNewPos.X - this.RC.Left, ptNewPos.Y - this.RC.Top));
         }
 
         /// <summary>
@@ -3602,6 +3606,8 @@ namespace Alrerel.Graph
                     else
                     {
                         m_Shadow = value;
+                        m_Shadow.BeforeChange += new Shadow.BeforeChangeEventHandler(this.shadow_BeforeChange);
+                        m_Shadow.AfterChange += new Shadow.AfterChangeEventHandler(this.shadow_AfterChange);
                     }
                 }
             }
@@ -3625,6 +3631,8 @@ namespace Alrerel.Graph
                     if (!Existing)
                     {
                         m_shape = value;
+                        m_shape.BeforeChange += new Shape.BeforeChangeEventHandler(this.shape_BeforeChange);
+                        m_shape.AfterChange += new Shape.AfterChangeEventHandler(this.shape_AfterChange);
                     }
                     else
                     {

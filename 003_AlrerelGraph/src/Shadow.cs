@@ -29,9 +29,9 @@ namespace Alrerel.Graph
 		/// </summary>
 		public Shadow(string format)
 		{
-			// Expects "Style; ColorName; {Width=W, Height=H}", the text ToString writes for a
-			// named colour. For example, "RightBottom; GrayText; {Width=4, Height=4}" gives a 4×4
-			// offset.
+			// Expects "Style; Color; {Width=W, Height=H}", the text ToString writes, the colour
+			// as its name or as "A, R, G, B". For example, "RightBottom; GrayText; {Width=4,
+			// Height=4}" gives a 4×4 offset.
 			char[] tch = { ';' };
 			string[] ss = format.Split(tch);
 			string s = ss[2].Trim();
@@ -48,7 +48,11 @@ namespace Alrerel.Graph
 			m_size = sz;
 			// Style names are matched case-sensitively.
 			m_style = (ShadowStyle) Enum.Parse(typeof(ShadowStyle), ss[0].Trim(), false);
-			m_color = Color.FromName(ss[1].Trim());
+			string[] argb = ss[1].Split(tchs);
+			if(argb.Length == 4)
+				m_color = Color.FromArgb(Convert.ToInt32(argb[0]), Convert.ToInt32(argb[1]), Convert.ToInt32(argb[2]), Convert.ToInt32(argb[3]));
+			else
+				m_color = Color.FromName(ss[1].Trim());
 		}
 
 		/// <summary>

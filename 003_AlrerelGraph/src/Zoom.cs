@@ -60,7 +60,7 @@ namespace Alrerel.Graph
 		/// <summary>
 		/// Returns whether object <paramref name="obj"/> equals this instance.
 		/// </summary>
-		internal bool Equals(object obj)
+		public override bool Equals(object obj)
 		{
 			// Factors are compared with exact float equality, so 0.1f + 0.2f is not equal to 0.3f.
 			if(obj is Zoom)
@@ -70,6 +70,14 @@ namespace Alrerel.Graph
 			}
 			else
 				return false;
+		}
+
+		/// <summary>
+		/// Equal zooms give equal hash codes, as Equals compares the factors.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			return m_X.GetHashCode() ^ m_Y.GetHashCode();
 		}
 
 		/// <summary>

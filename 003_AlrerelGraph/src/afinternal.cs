@@ -700,8 +700,11 @@ namespace Alrerel.Graph {
             WebRequest request=WebRequest.Create(url);
             WebResponse response=request.GetResponse();
             Stream stream=response.GetResponseStream();
-            Image img=Image.FromStream(stream);
+            // The image needs its stream as long as it lives, so it reads from a copy in memory.
+            MemoryStream memory=new MemoryStream();
+            stream.CopyTo(memory);
             stream.Close();
+            Image img=Image.FromStream(memory);
             return img;
         }
                 
@@ -735,13 +738,16 @@ namespace Alrerel.Graph {
         // Url
         [NotifyParentProperty(true)]
         [Description("Returns/sets the url of the image object.")]
-        public String               Url   { get { return m_url;   } set { if(m_url!=value)   { OnBeforeChange(EventArgs.Empty); m_url=value;   
+        public String               Url   { get { return m_url;   } set { if(m_url!=value)   {
+            // The new image is loaded first, so a url that fails to load leaves the url and the
+            // image as they were. The old image is then disposed and replaced by the new one, or
+            // by null for an empty url, between the Before and After events.
+            Image img=(value!=null && value.Length>0) ? GetImage(value) : null;
+            OnBeforeChange(EventArgs.Empty); m_url=value;
             // destroy previous image
             if(m_image!=null)
                 m_image.Dispose();
-            // Changing Url disposes the old image and loads the new one, or sets it to null for an
-            // empty url, between the Before and After events.
-            m_image=(m_url!=null && m_url.Length>0) ? GetImage(m_url) : null;
+            m_image=img;
             OnAfterChange(EventArgs.Empty); } } }
     }
     //--------------------------------------------------------
