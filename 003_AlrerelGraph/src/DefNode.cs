@@ -1208,9 +1208,9 @@ namespace Alrerel.Graph
         internal bool m_ySizeable;
         internal AttachmentStyle m_asAttachmentStyle;
 
-        internal bool m_bHighlightChildren;
+        internal bool m_bHighlightChildren = true;
         internal DockStyle m_dsDock;
-        internal bool m_bRemoveChildren;
+        internal bool m_bRemoveChildren = true;
 
         #endregion
     }

@@ -249,11 +249,13 @@ namespace Alrerel.Graph
                     case GridStyle.Pixels:
                         {
                             // One unit on and Height-1 units off along each vertical line leaves a
-                            // single dot per cell, which gives dots at the grid points.
-                            pen.DashPattern = new[]
-                                                  {
-                                                      1f, size.Height - 1f
-                                                  };
+                            // single dot per cell, which gives dots at the grid points. With a
+                            // height of 1 every point is a grid point, and the line stays solid.
+                            if (size.Height > 1)
+                                pen.DashPattern = new[]
+                                                      {
+                                                          1f, size.Height - 1f
+                                                      };
                             for (float i = num;
                                  i <= right;
                                  i += size.Width)
@@ -301,6 +303,7 @@ namespace Alrerel.Graph
                         }
                         break;
                 }
+                pen.Dispose();
             }
         }
 

@@ -2451,6 +2451,7 @@ namespace Alrerel.Graph
 						GraphicsPath path = m_org.m_shape.GetPathOfShape(m_org.m_rc);
 						path.Flatten();
 						PointF[] pa = path.PathPoints;
+						path.Dispose();
 						m_aptf[0] = Misc.GetPolyNearestPt(pa, pa.Length, secondPt, opm);
 						break;
 				}
@@ -2474,6 +2475,7 @@ namespace Alrerel.Graph
 						GraphicsPath path = m_dst.m_shape.GetPathOfShape(m_dst.m_rc);
 						path.Flatten();
 						PointF[] pa = path.PathPoints;
+						path.Dispose();
 						m_aptf[m_aptf.Length - 1] = Misc.GetPolyNearestPt(pa, pa.Length, secondLastPt, dpm);
 						break;
 				}

@@ -684,7 +684,9 @@ namespace Alrerel.Graph
                        
                         rectangleF.Height =  (int)(rectangleF.Height/nHeight)* nHeight ; 
                     }
-                    grfx.DrawString(text, m_font, new SolidBrush(m_textColor), rectangleF, formatStr);
+                    Brush brText = new SolidBrush(m_textColor);
+                    grfx.DrawString(text, m_font, brText, rectangleF, formatStr);
+                    brText.Dispose();
                 }
                 grfx.Restore(gs);
             }
@@ -735,11 +737,14 @@ namespace Alrerel.Graph
                             {
                                 LinearGradientBrush br = new LinearGradientBrush(this.m_rc, this.m_fillColor, this.m_gradientColor, this.m_gradientMode);
                                 grfx.FillPath(br, path);
+                                br.Dispose();
                             }
                         }
                         else
                         {
-                            grfx.FillPath(new SolidBrush(this.m_fillColor), path);
+                            Brush brFill = new SolidBrush(this.m_fillColor);
+                            grfx.FillPath(brFill, path);
+                            brFill.Dispose();
                         }
                     }
                     else
@@ -790,6 +795,7 @@ namespace Alrerel.Graph
                             grfx.DrawPath(pn, path);
                             break;
                     }
+                    pn.Dispose();
                 }
                 // Text and image are drawn last so they sit on top of the fill and the outline.
                 this.DrawText(grfx, flags);
@@ -1885,8 +1891,9 @@ namespace Alrerel.Graph
         {
             if (newValue != null)
             {
-                // The new shape is subscribed to, but the old shape's handlers are not removed
-                // here.
+                // The old shape's handlers are removed and the new shape is subscribed to.
+                this.m_shape.BeforeChange -= new Shape.BeforeChangeEventHandler(this.shape_BeforeChange);
+                this.m_shape.AfterChange -= new Shape.AfterChangeEventHandler(this.shape_AfterChange);
                 this.m_shape = newValue;
                 this.m_shape.BeforeChange += new Shape.BeforeChangeEventHandler(this.shape_BeforeChange);
                 this.m_shape.AfterChange += new Shape.AfterChangeEventHandler(this.shape_AfterChange);
@@ -2882,6 +2889,8 @@ namespace Alrerel.Graph
                 // The old shadow bounds are captured before the swap so the extent comparison
                 // below can detect growth or shrink.
                 RectangleF rc = this.GetShadowRect();
+                this.m_Shadow.BeforeChange -= new Shadow.BeforeChangeEventHandler(this.shadow_BeforeChange);
+                this.m_Shadow.AfterChange -= new Shadow.AfterChangeEventHandler(this.shadow_AfterChange);
                 this.m_Shadow = newValue;
                 this.m_Shadow.BeforeChange += new Shadow.BeforeChangeEventHandler(this.shadow_BeforeChange);
                 this.m_Shadow.AfterChange += new Shadow.AfterChangeEventHandler(this.shadow_AfterChange);

@@ -107,6 +107,7 @@ namespace Alrerel.Graph
 			path.Transform(m);
 			Brush br = new SolidBrush(m_color);
 			grfx.FillPath(br, path);
+			br.Dispose();
 			// Returns the matrix to identity so the inverse translation does not stack on the
 			// forward one.
 			m.Reset();
@@ -126,6 +127,7 @@ namespace Alrerel.Graph
 					break;
 			}
 			path.Transform(m);
+			m.Dispose();
 		}
 		/// <summary>
 		/// Draws the shadow with the specified <see cref="Graphics"/> and <see cref="GraphicsPath"/> objects.
@@ -161,7 +163,9 @@ namespace Alrerel.Graph
 				Pen pen = new Pen(br);
 				pen.Width = penWidth;
 				grfx.DrawPath(pen, path);
+				pen.Dispose();
 			}
+			br.Dispose();
 			m.Reset();
 			// These cases are in a different order but still undo their matching offsets.
 			switch(m_style)
@@ -180,6 +184,7 @@ namespace Alrerel.Graph
 					break;
 			}
 			path.Transform(m);
+			m.Dispose();
 		}
 		/// <summary>
 		/// Determines whether the specified object represents the same type and value as this instance. 
@@ -220,12 +225,12 @@ namespace Alrerel.Graph
 			m_color = SystemColors.GrayText;
 		}
 		/// <summary>
-		/// Resets <see cref="Size"/> to (SystemInformation.IconSize.Width/4, SystemInformation.IconSize.Height/4).
+		/// Resets <see cref="Size"/> to (SystemInformation.IconSize.Width/8, SystemInformation.IconSize.Height/8).
 		/// </summary>
 		public void ResetSize() 
 		{
-			// Uses a quarter of the icon size, so 32×32 icons give 8×8.
-			m_size = new Size(SystemInformation.IconSize.Width/4, SystemInformation.IconSize.Height/4);
+			// Uses an eighth of the icon size, as Reset does, so 32×32 icons give 4×4.
+			m_size = new Size(SystemInformation.IconSize.Width/8, SystemInformation.IconSize.Height/8);
 		}
 
 		/// <summary>
@@ -242,10 +247,10 @@ namespace Alrerel.Graph
 		/// </summary>
 		public bool ShouldSerializeSize() 
 		{
-			// Compares against the quarter size that ResetSize sets, so the designer omits a size
+			// Compares against the eighth size that ResetSize sets, so the designer omits a size
 			// equal to that.
-			return !(m_size.Width == SystemInformation.IconSize.Width/4 &&
-				   m_size.Height == SystemInformation.IconSize.Height/4);  
+			return !(m_size.Width == SystemInformation.IconSize.Width/8 &&
+				   m_size.Height == SystemInformation.IconSize.Height/8);  
 		}
 
 		/// <summary>

@@ -178,8 +178,11 @@ namespace Alrerel.Graph
 					// unflattened path would include the control points and shrink the shape when
 					// scaled.
 					GraphicsPath gp2 = ((GraphicsPath) (gp.Clone()));
-					gp2.Flatten(new Matrix(), 0.05F);
+					Matrix mxFlat = new Matrix();
+					gp2.Flatten(mxFlat, 0.05F);
 					boundaries = gp2.GetBounds();
+					mxFlat.Dispose();
+					gp2.Dispose();
 					break;
 				
 				default: 
@@ -224,6 +227,7 @@ namespace Alrerel.Graph
 			mx.Translate(rc.Left, rc.Top);
 			mx.Scale(rc.Width, rc.Height);
 			gp.Transform(mx);
+			mx.Dispose();
 			return gp;
 		}
 		
@@ -679,13 +683,14 @@ namespace Alrerel.Graph
 					return true;
 				}
 
-				// A new path is built for every call.
+				// A new path is built for every call and disposed after the test.
 				GraphicsPath gp = GetPathOfShape(rc);
 
 				if (gp.IsVisible(pt))
 				{
 					bResult = true;
 				}
+				gp.Dispose();
 			}
 			return bResult;
 		}

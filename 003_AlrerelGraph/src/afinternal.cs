@@ -905,14 +905,13 @@ namespace Alrerel.Graph {
         // IEnumerator interface
         public bool MoveNext() {
             // After the end, index stays at Count and MoveNext keeps returning false.
-            if(++index==m_aLinks.Count)
+            if(index==m_aLinks.Count || ++index==m_aLinks.Count)
                 return false;
             return true;
         }
 
         public void Reset() {
             index=-1;
-            m_aLinks.Clear();
         }
 
         public object Current {
