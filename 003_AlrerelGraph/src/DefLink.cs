@@ -25,8 +25,8 @@ namespace Alrerel.Graph
 
 	/// <summary>
 	/// The Font, the Line, the Shadow and the three Arrows are cloned, so edits to the copy do not
-	/// reach this instance. The CustomLineCap objects are copied by reference and stay shared between both.
-	/// The copy starts with no Change subscribers.
+	/// reach this instance. The CustomLineCap objects are copied by reference and stay shared
+	/// between both. The copy starts with no Change subscribers.
 	/// </summary>
 	public object Clone()
 	{
