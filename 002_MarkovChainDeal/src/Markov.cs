@@ -135,7 +135,7 @@ namespace MarkovChainDeal
 
         private double GetMaxLamda()
         {
-            double dRetVal = 0; ;
+            double dRetVal = 0;
             double dVal = 0;
             double dMax = 0;
 
@@ -207,7 +207,7 @@ namespace MarkovChainDeal
                 }
 
                 // The exponent uses the unscaled rate with the time point, while the coefficient
-                // in line 189 uses scaled rates; with the default time point of 10^n the product
+                // above uses scaled rates; with the default time point of 10^n the product
                 // rate*time keeps the scaled magnitude.
                 dTmp1 = Math.Exp(-dLamdaVal * m_dTimePoint);
                 dTmp2 = dProductVal * dTmp1 / dDenominatorVal;
