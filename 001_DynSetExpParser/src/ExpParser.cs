@@ -30,7 +30,7 @@ namespace DynSetExpParser
     public class ExpParser
     {
         /// <summary>
-        /// Input expression; ChangeExpression tokenises from m_nCurrStrIndex into this string.
+        /// Input expression; ChangeExpression reads its tokens from this string.
         /// </summary>
         public string m_sExpStr = "";                   //原始集合表达式的字符串
         public string m_sProcessExpStr = "";            //相应零件名集合的集合表达式字符串
@@ -163,8 +163,8 @@ namespace DynSetExpParser
         {
             TreeNode<nodExp> tnExpTree = null;
 
-            // The left operand may come back null when the token is not an operand, and the next
-            // line then throws if an operator follows.
+            // The left operand may come back null when the token is not an operand, and the loop
+            // below then throws if an operator follows.
             TreeNode<nodExp> tnLeftSubTree = ParserPreOperator();
             tnExpTree = tnLeftSubTree;
             string sNextOper = m_sCurrToken;
