@@ -118,9 +118,9 @@ namespace Alrerel.Graph
 		}
 
 		/// <summary>
-		/// True exactly for the state that Reset2 sets, the default of a link's destination arrow.
+		/// True exactly for the state that ResetDst sets, the default of a link's destination arrow.
 		/// </summary>
-		internal bool IsDefault2( )
+		internal bool IsDefaultDst( )
 		{
 			return ( m_style == ArrowStyle.Arrow &&
 					m_size == ArrowSize.Small &&
@@ -136,7 +136,7 @@ namespace Alrerel.Graph
 			m_bFilled = false;
 		}
 
-		internal void Reset2( )
+		internal void ResetDst( )
 		{
 			m_style = ArrowStyle.Arrow;
 			m_size = ArrowSize.Small;
@@ -150,7 +150,7 @@ namespace Alrerel.Graph
 		/// pixels and converted to world units through g, so the head keeps its size on the
 		/// screen at any zoom; the angle between each side and the axis is given by Angle.
 		/// </summary>
-		internal GraphicsPath GetPath2( PointF from, PointF tip, Graphics g )
+		internal GraphicsPath GetPath( PointF from, PointF tip, Graphics g )
 		{
 			float fPixels = 0;
 			switch ( m_size )

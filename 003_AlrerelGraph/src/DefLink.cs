@@ -74,7 +74,7 @@ namespace Alrerel.Graph
 
 	/// <summary>
 	/// The font is compared by value with Equals, so a distinct Font with equal values still counts
-	/// as default. The destination arrow is tested with IsDefault2 to match the style Reset gives
+	/// as default. The destination arrow is tested with IsDefaultDst to match the style Reset gives
 	/// it.
 	/// </summary>
 	internal bool IsDefault()
@@ -90,7 +90,7 @@ namespace Alrerel.Graph
 			m_endCap == System.Drawing.Drawing2D.LineCap.Flat &&
 			m_customStartCap == null &&
 			m_customEndCap == null &&
-			m_arrowDst.IsDefault2() &&
+			m_arrowDst.IsDefaultDst() &&
 			m_arrowOrg.IsDefault()  &&
 			m_arrowMid.IsDefault()  &&
 			m_backMode == BackMode.Transparent && 
@@ -136,8 +136,8 @@ namespace Alrerel.Graph
 		m_endCap = System.Drawing.Drawing2D.LineCap.Flat;
 		m_customStartCap = null;
 		m_customEndCap = null;
-		// Only the destination arrow gets a non-default style. Only it is tested with IsDefault2
-		// and reset with Reset2 in this class, so this line, IsDefault, ResetArrowDst and
+		// Only the destination arrow gets a non-default style. Only it is tested with IsDefaultDst
+		// and reset with ResetDst in this class, so this line, IsDefault, ResetArrowDst and
 		// ShouldSerializeArrowDst must agree.
 		m_arrowDst = new Arrow();
 		m_arrowDst.m_style=ArrowStyle.Arrow;
@@ -243,13 +243,13 @@ namespace Alrerel.Graph
 	{
 		// Resets the existing arrow in place, so the object returned by ArrowDst stays the same
 		// instance. Change is raised even when the arrow was already at its default.
-		m_arrowDst.Reset2();
+		m_arrowDst.ResetDst();
 		OnChange(System.EventArgs.Empty);
 	}
 
 	public bool ShouldSerializeArrowDst()
 	{
-		return !m_arrowDst.IsDefault2();
+		return !m_arrowDst.IsDefaultDst();
 	}
 
 	/*

@@ -1223,9 +1223,9 @@ namespace Alrerel.Graph
 				pt1 = _previousPoint;
 				pt2 = (PointF)m_aptf[i + 1];
 				// A segment is drawn only when it does not run straight on into the next one
-				// (Misc.a). Collinear runs are merged into a single segment that starts at
+				// (Misc.IsStraightRun). Collinear runs are merged into a single segment that starts at
 				// _previousPoint.
-				if ((i >= m_aptf.Length - 2) || !Misc.a(pt1, pt2, (PointF)m_aptf[i + 2]))
+				if ((i >= m_aptf.Length - 2) || !Misc.IsStraightRun(pt1, pt2, (PointF)m_aptf[i + 2]))
 				{
 					bCanJump = false;
 					// Calcul de l'ensemble des points d'intersection avec bon ordre pour l'affichage des sauts
@@ -1247,7 +1247,7 @@ namespace Alrerel.Graph
 								bCanJump = true;
 
 							rc = link.RC;
-							if (m_af.d(rc) || !rc.IntersectsWith(m_rc))
+							if (m_af.IsOutsideClientArea(rc) || !rc.IntersectsWith(m_rc))
 								continue;
 							for (n = 0; n < link.m_aptf.Length - 1; n++)
 							{
@@ -1265,7 +1265,7 @@ namespace Alrerel.Graph
 								pt3 = link.m_aptf[n + 1];
 								// Collinear segments of the other link are merged, so a straight
 								// run split by extra points counts as one crossing.
-								for (; n < link.m_aptf.Length - 2 && Misc.a(pt, pt3, (PointF)link.m_aptf[n + 2]); n++, pt3 = link.m_aptf[n + 1])
+								for (; n < link.m_aptf.Length - 2 && Misc.IsStraightRun(pt, pt3, (PointF)link.m_aptf[n + 2]); n++, pt3 = link.m_aptf[n + 1])
 								{
 								}
 
@@ -2487,7 +2487,7 @@ namespace Alrerel.Graph
 
 		/// <summary>
 		/// Computes m_rc, the wide bounds used for repainting and hit tests, and m_rcSeg, the
-		/// tighter bounds sent to UpdateRect2. Curves are sampled, because the control points do
+		/// tighter bounds sent to UpdateRectByRect. Curves are sampled, because the control points do
 		/// not bound the drawn curve.
 		/// </summary>
 		internal void CalcRect()
@@ -2660,14 +2660,14 @@ namespace Alrerel.Graph
 				// under them.
 				if (m_endCap == LineCap.Flat && m_arrowDst.m_style != ArrowStyle.None)
 				{
-					GraphicsPath pathDst = m_arrowDst.GetPath2(m_aptf[m_aptf.Length - 2], m_aptf[m_aptf.Length - 1], grfx);
+					GraphicsPath pathDst = m_arrowDst.GetPath(m_aptf[m_aptf.Length - 2], m_aptf[m_aptf.Length - 1], grfx);
 					Color colorDst = m_arrowDst.Filled ? m_drawColor : m_af.BackColor;
 					grfx.FillPath(new SolidBrush(colorDst), pathDst);
 					grfx.DrawPath(pen, pathDst);
 				}
 				if (m_startCap == LineCap.Flat && m_arrowOrg.m_style != ArrowStyle.None)
 				{
-					GraphicsPath pathOrg = m_arrowOrg.GetPath2(m_aptf[1], m_aptf[0], grfx);
+					GraphicsPath pathOrg = m_arrowOrg.GetPath(m_aptf[1], m_aptf[0], grfx);
 					Color colorOrg = m_arrowOrg.Filled ? m_drawColor : m_af.BackColor;
 					grfx.FillPath(new SolidBrush(colorOrg), pathOrg);
 					grfx.DrawPath(pen, pathOrg);
@@ -2677,7 +2677,7 @@ namespace Alrerel.Graph
 					for (int i = 0; i < m_aptf.Length - 1; i++)
 					{
 						// One middle arrow per segment, pointing toward the segment midpoint.
-						GraphicsPath pathMid = m_arrowMid.GetPath2(m_aptf[i], Misc.MiddlePoint(m_aptf[i], m_aptf[i + 1]), grfx);
+						GraphicsPath pathMid = m_arrowMid.GetPath(m_aptf[i], Misc.MiddlePoint(m_aptf[i], m_aptf[i + 1]), grfx);
 						Color colorMid = m_arrowMid.Filled ? m_drawColor : m_af.BackColor;
 						grfx.FillPath(new SolidBrush(colorMid), pathMid);
 						grfx.DrawPath(pen, pathMid);
@@ -3052,7 +3052,7 @@ namespace Alrerel.Graph
 				if (!m_adjustOrg || !m_adjustDst)
 					CalcLinkTips(!m_adjustOrg, !m_adjustDst);
 				CalcRect();
-				m_af.UpdateRect2(m_rcSeg);
+				m_af.UpdateRectByRect(m_rcSeg);
 			}
 			InvalidateItem();
 			InvalidateHandles();

@@ -27,14 +27,6 @@ namespace Alrerel.Graph
 		}
 
 		/// <summary>
-		/// Returns the centre of the rectangle, the point a label node is measured from.
-		/// </summary>
-		internal static PointF GetOneAndHaftPoint(RectangleF rc)
-		{
-			return CenterPoint(rc);
-		}
-
-		/// <summary>
 		/// Returns the normalized rectangle that spans the two points, so its width and height are
 		/// never negative.
 		/// </summary>
@@ -92,7 +84,7 @@ namespace Alrerel.Graph
 		/// Tells whether p1, p2 and p3 run straight on: p2 lies on the line p1-p3 and the run does
 		/// not turn back at p2, so the segments p1-p2 and p2-p3 can be merged into p1-p3.
 		/// </summary>
-		internal static bool a(PointF p1, PointF p2, PointF p3)
+		internal static bool IsStraightRun(PointF p1, PointF p2, PointF p3)
 		{
 			double ux = p2.X - p1.X;
 			double uy = p2.Y - p1.Y;

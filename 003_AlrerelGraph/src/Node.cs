@@ -1749,7 +1749,7 @@ namespace Alrerel.Graph
                 this.InvalidateItem();
                 this.InvalidateHandles();
             }
-            this.m_af.UpdateRect_ab();
+            this.m_af.UpdateRect();
         }
 
         /// <summary>
@@ -1769,7 +1769,7 @@ namespace Alrerel.Graph
                 this.AdjustNodeLinks();
                 this.InvalidateItem();
                 this.InvalidateHandles();
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
             }
         }
 
@@ -1788,7 +1788,7 @@ namespace Alrerel.Graph
                 this.AdjustNodeLinks();
                 this.InvalidateItem();
                 this.InvalidateHandles();
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
             }
         }
 
@@ -1807,7 +1807,7 @@ namespace Alrerel.Graph
             {
                 this.AdjustNodeSizeToText();
                 this.AdjustNodeLinks();
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
             }
             this.InvalidateItem();
             this.InvalidateHandles();
@@ -1837,11 +1837,11 @@ namespace Alrerel.Graph
             if (((dx > 0f) && (this.RC.Right > this.m_af.GraphRect.Right)) ||
                 ((dy > 0f) && (this.RC.Bottom > this.m_af.GraphRect.Bottom)))
             {
-                this.m_af.UpdateRect2(this.GetShadowRect());
+                this.m_af.UpdateRectByRect(this.GetShadowRect());
             }
             else if (((dx < 0f) && ((this.RC.Right - dx) >= this.m_af.GraphRect.Right)) || ((dy < 0f) && ((this.RC.Bottom - dy) >= this.m_af.GraphRect.Bottom)))
             {
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
             }
         }
 
@@ -1872,14 +1872,14 @@ namespace Alrerel.Graph
                  ((dw > 0f) && (this.RC.Right > this.m_af.GraphRect.Right)) ||
                 ((dh > 0f) && (this.RC.Bottom > this.m_af.GraphRect.Bottom)))
             {
-                this.m_af.UpdateRect2(this.GetShadowRect());
+                this.m_af.UpdateRectByRect(this.GetShadowRect());
             }
             else if (((dx < 0f) && ((this.RC.Right - dx) >= this.m_af.GraphRect.Right)) ||
                 ((dy < 0f) && ((this.RC.Bottom - dy) >= this.m_af.GraphRect.Bottom)) ||
                 ((dw < 0f) && ((this.RC.Right - dw) >= this.m_af.GraphRect.Right)) ||
                 ((dh < 0f) && ((this.RC.Bottom - dh) >= this.m_af.GraphRect.Bottom)))
             {
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
             }
         }
 
@@ -1925,12 +1925,12 @@ namespace Alrerel.Graph
             if (((dw > 0f) && (this.RC.Right > this.m_af.GraphRect.Right)) ||
                 ((dh > 0f) && (this.RC.Bottom > this.m_af.GraphRect.Bottom)))
             {
-                this.m_af.UpdateRect2(this.GetShadowRect());
+                this.m_af.UpdateRectByRect(this.GetShadowRect());
             }
             else if (((dw < 0f) && ((this.RC.Right - dw) >= this.m_af.GraphRect.Right)) ||
                 ((dh < 0f) && ((this.RC.Bottom - dh) >= this.m_af.GraphRect.Bottom)))
             {
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
             }
         }
 
@@ -1993,7 +1993,7 @@ namespace Alrerel.Graph
                 else if (((dx < 0f) && ((rc.Right - dx) >= this.m_af.GraphRect.Right)) || ((dy < 0f) && ((rc.Bottom - dy) >= this.m_af.GraphRect.Bottom)) ||
                     ((dw < 0f) && ((rc.Right - dw) >= this.m_af.GraphRect.Right)) || ((dh < 0f) && ((rc.Bottom - dh) >= this.m_af.GraphRect.Bottom)))
                 {
-                    this.m_af.UpdateRect_ab();
+                    this.m_af.UpdateRect();
                 }
             }
 
@@ -2470,7 +2470,7 @@ namespace Alrerel.Graph
             // The node's centre is compared with each segment's midpoint. The nearest segment and
             // the offset from its midpoint are kept, so the label follows that segment when the
             // link moves.
-            PointF center = Misc.GetOneAndHaftPoint(this.m_rc);
+            PointF center = Misc.CenterPoint(this.m_rc);
             // A link with fewer than two points has no segments and leaves the attachment
             // unchanged.
             for (int i = 0; i < link.m_aptf.Length - 1; i++)
@@ -2903,12 +2903,12 @@ namespace Alrerel.Graph
                 if (((dx > 0f) && (frc.Right > this.m_af.GraphRect.Right)) || ((dy > 0f) && (frc.Bottom > this.m_af.GraphRect.Bottom)) 
                     || ((dw > 0f) && (frc.Right > this.m_af.GraphRect.Right)) || ((dh > 0f) && (frc.Bottom > this.m_af.GraphRect.Bottom)))
                 {
-                    this.m_af.UpdateRect2(frc);
+                    this.m_af.UpdateRectByRect(frc);
                 }
                 else if (((dx < 0f) && ((frc.Right - dx) >= this.m_af.GraphRect.Right)) || ((dy < 0f) && ((frc.Bottom - dy) >= this.m_af.GraphRect.Bottom))
                     || ((dw < 0f) && ((frc.Right - dw) >= this.m_af.GraphRect.Right)) || ((dh < 0f) && ((frc.Bottom - dh) >= this.m_af.GraphRect.Bottom)))
                 {
-                    this.m_af.UpdateRect_ab();
+                    this.m_af.UpdateRect();
                 }
             }
         }
@@ -2951,7 +2951,7 @@ namespace Alrerel.Graph
                 this.AdjustNodeLinks();
                 this.InvalidateItem();
                 this.InvalidateHandles();
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
             }
         }
 
@@ -2978,7 +2978,7 @@ namespace Alrerel.Graph
                 }
 
                 this.AdjustNodeLinks();
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
             }
             this.InvalidateItem();
             this.InvalidateHandles();
@@ -2999,7 +2999,7 @@ namespace Alrerel.Graph
                     this.AdjustNodeLinks();
                     this.InvalidateItem();
                     this.InvalidateHandles();
-                    this.m_af.UpdateRect_ab();
+                    this.m_af.UpdateRect();
                     return;
                 }
             }
@@ -4162,11 +4162,11 @@ namespace Alrerel.Graph
                 Link link1 = new Link(m_node.m_af.m_deflink);
                 switch (m_type)
                 {
-                    case LinksCollection.Type.In: m_node.m_af.AddLink2(link1, node, m_node); break;
-                    case LinksCollection.Type.Out: m_node.m_af.AddLink2(link1, m_node, node); break;
+                    case LinksCollection.Type.In: m_node.m_af.AddUnownedLink(link1, node, m_node); break;
+                    case LinksCollection.Type.Out: m_node.m_af.AddUnownedLink(link1, m_node, node); break;
                     // For InOut the owner node becomes the origin and the given node the
                     // destination.
-                    case LinksCollection.Type.InOut: m_node.m_af.AddLink2(link1, m_node, node); break;
+                    case LinksCollection.Type.InOut: m_node.m_af.AddUnownedLink(link1, m_node, node); break;
                 }
                 return link1;
             }
@@ -4191,9 +4191,9 @@ namespace Alrerel.Graph
                 {
                     switch (m_type)
                     {
-                        case LinksCollection.Type.In: m_node.m_af.AddLink2(link, node, m_node); break;
-                        case LinksCollection.Type.Out: m_node.m_af.AddLink2(link, m_node, node); break;
-                        case LinksCollection.Type.InOut: m_node.m_af.AddLink2(link, m_node, node); break;
+                        case LinksCollection.Type.In: m_node.m_af.AddUnownedLink(link, node, m_node); break;
+                        case LinksCollection.Type.Out: m_node.m_af.AddUnownedLink(link, m_node, node); break;
+                        case LinksCollection.Type.InOut: m_node.m_af.AddUnownedLink(link, m_node, node); break;
                     }
                 }
             }
@@ -4209,9 +4209,9 @@ namespace Alrerel.Graph
                 Link link1 = new Link(text, m_node.m_af.m_deflink);
                 switch (m_type)
                 {
-                    case LinksCollection.Type.In: m_node.m_af.AddLink2(link1, node, m_node); break;
-                    case LinksCollection.Type.Out: m_node.m_af.AddLink2(link1, m_node, node); break;
-                    case LinksCollection.Type.InOut: m_node.m_af.AddLink2(link1, m_node, node); break;
+                    case LinksCollection.Type.In: m_node.m_af.AddUnownedLink(link1, node, m_node); break;
+                    case LinksCollection.Type.Out: m_node.m_af.AddUnownedLink(link1, m_node, node); break;
+                    case LinksCollection.Type.InOut: m_node.m_af.AddUnownedLink(link1, m_node, node); break;
                 }
                 return link1;
             }

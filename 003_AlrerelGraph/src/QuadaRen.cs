@@ -561,7 +561,7 @@ namespace Alrerel.Graph
                 this.m_af.AddLinkToGraph(link);
                 link.InvalidateItem();
                 link.InvalidateHandles();
-                this.m_af.UpdateRect2(link.m_rc);
+                this.m_af.UpdateRectByRect(link.m_rc);
                 Point scrollPosition = this.m_af.ScrollPosition;
                 this.m_af.ScrollPosition = this.m_oldPtScroll;
                 this.m_oldPtScroll = scrollPosition;
@@ -583,7 +583,7 @@ namespace Alrerel.Graph
                 }
                 link.InvalidateItem();
                 this.m_af.RemoveLinkFromGraph(link);
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
                 if (!this.m_af.m_bInteractiveEventsOnly)
                 {
                     this.m_af.FireAfteRemoveLinkEvent(link);
@@ -627,7 +627,7 @@ namespace Alrerel.Graph
             this.m_af.m_undo.SetSkipUndo(true);
             this.m_af.RemoveNode(node);
             this.m_af.m_undo.SetSkipUndo(skipUndo);
-            this.m_af.UpdateRect_ab();
+            this.m_af.UpdateRect();
             Point scrollPosition = this.m_af.ScrollPosition;
             this.m_af.ScrollPosition = this.m_oldPtScroll;
             this.m_oldPtScroll = scrollPosition;
@@ -673,7 +673,7 @@ namespace Alrerel.Graph
                 }
                 link.InvalidateItem();
                 this.m_af.RemoveLinkFromGraph(link);
-                this.m_af.UpdateRect_ab();
+                this.m_af.UpdateRect();
                 foreach (Node node in this.m_anChildNodeList)
                 {
                     node.SetParent(link);
@@ -693,7 +693,7 @@ namespace Alrerel.Graph
                 this.m_af.AddLinkToGraph(link);
                 // The link is put back at the z-order it had when it was deleted, not at the top.
                 link.SetZOrder2(this.m_oldZorder);
-                this.m_af.UpdateRect2(link.m_rc);
+                this.m_af.UpdateRectByRect(link.m_rc);
                 Point scrollPosition = this.m_af.ScrollPosition;
                 this.m_af.ScrollPosition = this.m_pScrolPoint;
                 this.m_pScrolPoint = scrollPosition;
@@ -735,7 +735,7 @@ namespace Alrerel.Graph
             this.m_af.m_undo.SetSkipUndo(true);
             this.m_af.RemoveNode(node);
             this.m_af.m_undo.SetSkipUndo(skipUndo);
-            this.m_af.UpdateRect_ab();
+            this.m_af.UpdateRect();
             Point scrollPosition = this.m_af.ScrollPosition;
             this.m_af.ScrollPosition = this.m_pScrollPoint;
             this.m_pScrollPoint = scrollPosition;
@@ -1172,7 +1172,7 @@ namespace Alrerel.Graph
             /// <summary>
             /// Takes the node out of the list only; RemoveNode does the rest.
             /// </summary>
-            internal void Remove2(Node node)
+            internal void RemoveFromList(Node node)
             {
                 m_alNodes.Remove(node);
             }
@@ -1605,7 +1605,7 @@ namespace Alrerel.Graph
             m_nodes.Add(node);
             m_items.Add(node);
             node.AdjustNodeSize();
-            UpdateRect2(node.GetShadowRect());
+            UpdateRectByRect(node.GetShadowRect());
             node.InvalidateItem();
             if (UndoAllowed)
             {
@@ -1667,10 +1667,10 @@ namespace Alrerel.Graph
             {
                 m_undo.SubmitTask(new DeleteNodeTask(node, node.ZOrder));
             }
-            m_nodes.Remove2(node);
+            m_nodes.RemoveFromList(node);
             m_items.Remove(node);
             node.m_af = null;
-            UpdateRect_ab();
+            UpdateRect();
             if (!m_undo.SkipUndo)
             {
                 IncrementChangedFlag(1);
@@ -1695,22 +1695,22 @@ namespace Alrerel.Graph
             {
                 throw new QuadaRenException(GetExceptionText(ExceptionType.ItemAlreadyOwned));
             }
-            AddLink2(link, org, dst);
+            AddUnownedLink(link, org, dst);
         }
 
         /// <summary>
         /// Adds a link that belongs to no graph: joins it to its nodes, builds its points and
         /// records the change.
         /// </summary>
-        internal void AddLink2(Link link, Node org, Node dst)
+        internal void AddUnownedLink(Link link, Node org, Node dst)
         {
-            AddLink3(link, org, dst, !m_bInteractiveEventsOnly);
+            AddUnownedLink(link, org, dst, !m_bInteractiveEventsOnly);
         }
 
         /// <summary>
-        /// AddLink2 with the add events raised or not.
+        /// AddUnownedLink with the add events raised or not.
         /// </summary>
-        private void AddLink3(Link link, Node org, Node dst, bool bEvents)
+        private void AddUnownedLink(Link link, Node org, Node dst, bool bEvents)
         {
             if (bEvents && IfCancelAddLink(org, dst))
             {
@@ -1725,7 +1725,7 @@ namespace Alrerel.Graph
                 link.ChangeLineStyle();
             }
             link.CalcRect();
-            UpdateRect2(link.m_rcSeg);
+            UpdateRectByRect(link.m_rcSeg);
             link.InvalidateItem();
             if (UndoAllowed)
             {
@@ -1901,26 +1901,16 @@ namespace Alrerel.Graph
             UpdateScrollSize();
         }
 
-        internal void UpdateRect_ab()
-        {
-            UpdateRect();
-        }
-
         /// <summary>
         /// Grows the extent to hold rc.
         /// </summary>
-        internal void UpdateRect2(RectangleF rc)
+        internal void UpdateRectByRect(RectangleF rc)
         {
             if (!m_rcGraph.Contains(rc))
             {
                 m_rcGraph = RectangleF.Union(m_rcGraph, rc);
                 UpdateScrollSize();
             }
-        }
-
-        internal void UpdateRectByRect(RectangleF rc)
-        {
-            UpdateRect2(rc);
         }
 
         private void UpdateScrollSize()
@@ -1941,7 +1931,7 @@ namespace Alrerel.Graph
         /// <summary>
         /// True when rc lies wholly outside the visible area, so nothing in it can show.
         /// </summary>
-        internal bool d(RectangleF rc)
+        internal bool IsOutsideClientArea(RectangleF rc)
         {
             return !rc.IntersectsWith(GetClientRectangleInWorldCoordinates());
         }
@@ -2428,7 +2418,7 @@ namespace Alrerel.Graph
                         Node org = (Node)m_itemDown;
                         if (dst != null && dst.m_inLinkable && !org.IsOriginOf(dst))
                         {
-                            AddLink3(new Link(m_deflink), org, dst, true);
+                            AddUnownedLink(new Link(m_deflink), org, dst, true);
                         }
                         break;
                 }
@@ -2552,7 +2542,7 @@ namespace Alrerel.Graph
                 {
                     node.DockChildren();
                 }
-                UpdateRect2(node.GetShadowRect());
+                UpdateRectByRect(node.GetShadowRect());
             }
         }
 
@@ -2617,7 +2607,7 @@ namespace Alrerel.Graph
                 link.UpdateChildrenFromParent();
             }
             link.CalcRect();
-            UpdateRect2(link.m_rcSeg);
+            UpdateRectByRect(link.m_rcSeg);
             link.InvalidateItem();
             link.InvalidateHandles();
         }
@@ -2926,7 +2916,7 @@ namespace Alrerel.Graph
                 link.CalcLinkTips(!link.m_adjustOrg, !link.m_adjustDst);
                 AddLinkToGraph(link);
                 link.CalcRect();
-                UpdateRect2(link.m_rcSeg);
+                UpdateRectByRect(link.m_rcSeg);
                 htItems[link.m_nIndex] = link;
             }
             reader.ReadEndElement();
