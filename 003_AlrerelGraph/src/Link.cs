@@ -21,13 +21,13 @@ namespace Alrerel.Graph
 		internal static float m_distance ;
 		const int NbPtDyn = 16;
 		const int NbPtBezierHit = 17;
-		static int m_d ;
-		static int m_e ;
+		static int m_nJumpUnit ;
+		static int m_nCornerUnit ;
 
 		internal bool m_adjustDst;
 		internal bool m_adjustOrg;
 		internal PointF[] m_aptf ;
-		internal PointF[] m_aptf2 ;
+		internal PointF[] m_aptfStart ;
 		internal Arrow m_arrowDst ;
 		internal Arrow m_arrowMid ;
 		internal Arrow m_arrowOrg ;
@@ -67,8 +67,8 @@ namespace Alrerel.Graph
 			// The jump and corner sizes scale with the system icon size, so they follow the
 			// display's DPI setting.
 			System.Drawing.Size size = SystemInformation.IconSize ;
-			m_d = size.Width / 6 ;
-			m_e = SystemInformation.IconSize.Width / 6 ;
+			m_nJumpUnit = size.Width / 6 ;
+			m_nCornerUnit = SystemInformation.IconSize.Width / 6 ;
 			m_distance = 0 ;
 		}
 		/// <overload>Initializes a new instance of the Link class.</overload>
@@ -1102,7 +1102,7 @@ namespace Alrerel.Graph
 		/// <summary>
 		/// The jump radius is based on a sixth of the system icon width: 2/3 of it for Small, 1 for
 		/// Medium and 4/3 for Large. It is empty for any other setting. The multiplication and
-		/// division are done in integers, so an m_d of 5 gives 3 for Small.
+		/// division are done in integers, so an m_nJumpUnit of 5 gives 3 for Small.
 		/// </summary>
 		private SizeF GetSizeByJumpSize()
 		{
@@ -1110,21 +1110,21 @@ namespace Alrerel.Graph
 			switch (m_af.m_jsJumpSize)
 			{
 				case JumpSize.Medium:
-					sizeBy = new SizeF(m_d,m_d);
+					sizeBy = new SizeF(m_nJumpUnit,m_nJumpUnit);
 					break;
 				case JumpSize.Small:
-					sizeBy = new SizeF(m_d*2/3,m_d*2/3);
+					sizeBy = new SizeF(m_nJumpUnit*2/3,m_nJumpUnit*2/3);
 					break;
 				case JumpSize.Large:
-					sizeBy = new SizeF(m_d*4/3,m_d*4/3);
+					sizeBy = new SizeF(m_nJumpUnit*4/3,m_nJumpUnit*4/3);
 					break;
 			}
 			return sizeBy;
 		}
 
 		/// <summary>
-		/// The corner set-back is m_e, 2·m_e or 4·m_e. It is empty for other settings, and an empty
-		/// size leaves the corners sharp.
+		/// The corner set-back is m_nCornerUnit, 2·m_nCornerUnit or 4·m_nCornerUnit. It is empty
+		/// for other settings, and an empty size leaves the corners sharp.
 		/// </summary>
 		private SizeF GetSizeByRoundCounerSize()
 		{
@@ -1132,13 +1132,13 @@ namespace Alrerel.Graph
 			switch (m_af.m_rcRoundedCornerSize)
 			{
 				case RoundedCornerSize.Medium:
-					sizeBy = new SizeF(2*m_e,2*m_e);
+					sizeBy = new SizeF(2*m_nCornerUnit,2*m_nCornerUnit);
 					break;
 				case RoundedCornerSize.Small:
-					sizeBy = new SizeF(m_e,m_e);
+					sizeBy = new SizeF(m_nCornerUnit,m_nCornerUnit);
 					break;
 				case RoundedCornerSize.Large:
-					sizeBy = new SizeF(4*m_e,4*m_e);
+					sizeBy = new SizeF(4*m_nCornerUnit,4*m_nCornerUnit);
 					break;
 			}
 			return sizeBy;
@@ -2787,7 +2787,7 @@ namespace Alrerel.Graph
 			m_backMode = BackMode.Transparent;
 			m_org = null;
 			m_dst = null;
-			m_aptf2 = null;
+			m_aptfStart = null;
 			m_aptf = null;
 			m_nOrgIndex = 0;
 			m_nDstIndex = 0;
@@ -2927,7 +2927,7 @@ namespace Alrerel.Graph
 			m_tooltip = deflink.m_tooltip;
 			m_org = null;
 			m_dst = null;
-			m_aptf2 = null;
+			m_aptfStart = null;
 			m_aptf = null;
 			m_bHighlightChildren = deflink.m_bHighlightChildren;
 			m_bRemoveChildren = deflink.m_bRemoveChildren;
@@ -3206,8 +3206,8 @@ namespace Alrerel.Graph
 			// Rebuilds an orthogonal link while an end segment is dragged. The route is first
 			// mirrored so that the destination lies right of and below the origin. The new point
 			// count is picked from where the dragged point falls around the end node. The result
-			// is then mirrored back. m_aptf2 must hold the route as it was when the drag started,
-			// because the end segment directions are read from it.
+			// is then mirrored back. m_aptfStart must hold the route as it was when the drag
+			// started, because the end segment directions are read from it.
 			int	iLen = m_aptf.Length;
 			RectangleF rcSrc = m_org.m_rc;
 			RectangleF rcDst = m_dst.m_rc;
@@ -3228,17 +3228,17 @@ namespace Alrerel.Graph
 			// The direction of the first segment is read from the route as it was before the drag.
 			// With a vertical segment, North means the start point is below the second point in
 			// screen coordinates.
-			if (m_aptf2[0].X == m_aptf2[1].X)
-				sdOrg = m_aptf2[0].Y > m_aptf2[1].Y ? StretchDir.North : StretchDir.South;
+			if (m_aptfStart[0].X == m_aptfStart[1].X)
+				sdOrg = m_aptfStart[0].Y > m_aptfStart[1].Y ? StretchDir.North : StretchDir.South;
 			else
-				sdOrg = m_aptf2[0].X < m_aptf2[1].X ? StretchDir.East : StretchDir.West;
+				sdOrg = m_aptfStart[0].X < m_aptfStart[1].X ? StretchDir.East : StretchDir.West;
 
-			int iLen2 = m_aptf2.Length;
+			int iLen2 = m_aptfStart.Length;
 			StretchDir sdDst;
-			if (m_aptf2[iLen2 - 1].X == m_aptf2[iLen2 - 2].X)
-				sdDst = m_aptf2[iLen2 - 1].Y > m_aptf2[iLen2 - 2].Y ? StretchDir.North : StretchDir.South;
+			if (m_aptfStart[iLen2 - 1].X == m_aptfStart[iLen2 - 2].X)
+				sdDst = m_aptfStart[iLen2 - 1].Y > m_aptfStart[iLen2 - 2].Y ? StretchDir.North : StretchDir.South;
 			else
-				sdDst = m_aptf2[iLen2 - 1].X < m_aptf2[iLen2 - 2].X ? StretchDir.East : StretchDir.West;
+				sdDst = m_aptfStart[iLen2 - 1].X < m_aptfStart[iLen2 - 2].X ? StretchDir.East : StretchDir.West;
 
 			// The working buffer holds NbPtDyn (16) points, so the current route must have no more
 			// than 16 points or CopyTo throws.

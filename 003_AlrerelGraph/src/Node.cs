@@ -31,8 +31,8 @@ namespace Alrerel.Graph
         internal Alrerel.Graph.Alignment m_alignment;
         internal ArrayList m_aLinks;
         internal Alrerel.Graph.AutoSize m_autoSize;
-        internal bool m_aa;
-        internal bool m_ab;
+        internal bool m_xCanMove;
+        internal bool m_yCanMove;
         internal Color m_fillColor;
         internal bool m_gradient;
         internal Color m_gradientColor;
@@ -45,7 +45,7 @@ namespace Alrerel.Graph
         internal bool m_labelEdit;
         internal bool m_outLinkable;
         internal int m_postOrderNumber;
-        internal RectangleF m_rc2;
+        internal RectangleF m_rcOldShadow;
         internal Shape m_shape;
         internal Size m_textMargin;
         internal bool m_transparent;
@@ -1425,8 +1425,8 @@ namespace Alrerel.Graph
             // -1 means no image; GetImage returns null for it.
             this.m_imageIndex = -1;
             this.m_imageLocation = new PointF(0f, 0f);
-            this.m_aa = true;
-            this.m_ab = true;
+            this.m_xCanMove = true;
+            this.m_yCanMove = true;
             this.m_isEditing = false;
             this.m_postOrderNumber = 0;
             this.m_aLinks = new ArrayList();
@@ -1505,8 +1505,8 @@ namespace Alrerel.Graph
                 this.m_imageLocation = defnode.m_imageLocation;
                 this.m_text = defnode.m_text;
                 this.m_tooltip = defnode.m_tooltip;
-                this.m_aa = true;
-                this.m_ab = true;
+                this.m_xCanMove = true;
+                this.m_yCanMove = true;
                 this.m_isEditing = false;
                 this.m_postOrderNumber = 0;
                 this.m_aLinks = new ArrayList();
@@ -1640,13 +1640,13 @@ namespace Alrerel.Graph
             this.InvalidateItem();
             this.InvalidateHandles();
             RectangleF rc = this.RC;
-            // m_aa and m_ab gate horizontal and vertical motion; a cleared flag zeroes that
-            // component of the offset.
-            if (!this.m_aa)
+            // m_xCanMove and m_yCanMove gate horizontal and vertical motion; a cleared flag zeroes
+            // that component of the offset.
+            if (!this.m_xCanMove)
             {
                 offset.X = 0f;
             }
-            if (!this.m_ab)
+            if (!this.m_yCanMove)
             {
                 offset.Y = 0f;
             }
@@ -1981,10 +1981,10 @@ namespace Alrerel.Graph
                 this.InvalidateItem();
                 this.m_af.IncrementChangedFlag(1);
                 RectangleF rc = this.GetShadowRect();
-                float dx = rc.Left - this.m_rc2.Left;
-                float dy = rc.Top - this.m_rc2.Top;
-                float dw = rc.Width - this.m_rc2.Width;
-                float dh = rc.Height - this.m_rc2.Height;
+                float dx = rc.Left - this.m_rcOldShadow.Left;
+                float dy = rc.Top - this.m_rcOldShadow.Top;
+                float dw = rc.Width - this.m_rcOldShadow.Width;
+                float dh = rc.Height - this.m_rcOldShadow.Height;
                 if (((dx > 0f) && (rc.Right > this.m_af.GraphRect.Right)) || ((dy > 0f) && (rc.Bottom > this.m_af.GraphRect.Bottom)) ||
                     ((dw > 0f) && (rc.Right > this.m_af.GraphRect.Right)) || ((dh > 0f) && (rc.Bottom > this.m_af.GraphRect.Bottom)))
                 {
@@ -2005,7 +2005,7 @@ namespace Alrerel.Graph
             {
                 // The pre-change shadow bounds are saved for the after-change comparison. The undo
                 // task is submitted before the shadow mutates, so it can capture the old state.
-                this.m_rc2 = this.GetShadowRect();
+                this.m_rcOldShadow = this.GetShadowRect();
                 if (this.m_af.m_undo.CanUndoRedo && !this.m_af.m_undo.SkipUndo)
                 {
                     this.m_af.m_undo.SubmitTask(new ItemShadowTask(this));

@@ -2477,7 +2477,7 @@ namespace Alrerel.Graph
                     {
                         m_undo.SubmitTask(new StretchLinkTask(link));
                     }
-                    link.m_aptf2 = (PointF[])link.m_aptf.Clone();
+                    link.m_aptfStart = (PointF[])link.m_aptf.Clone();
                     if (m_bNewPoint)
                     {
                         link.InvalidateHandles();
@@ -2535,8 +2535,8 @@ namespace Alrerel.Graph
             foreach (Node node in m_alMoved)
             {
                 // A node does not leave the graph area, which starts at 0,0.
-                node.m_aa = node.m_xMoveable && node.m_rc.X + offset.X >= 0f;
-                node.m_ab = node.m_yMoveable && node.m_rc.Y + offset.Y >= 0f;
+                node.m_xCanMove = node.m_xMoveable && node.m_rc.X + offset.X >= 0f;
+                node.m_yCanMove = node.m_yMoveable && node.m_rc.Y + offset.Y >= 0f;
                 node.Move(offset);
                 if (node.m_ccChildren.Count > 0)
                 {
@@ -2644,7 +2644,7 @@ namespace Alrerel.Graph
                     link.CalcLinkTips(false, true);
                 }
             }
-            link.m_aptf2 = null;
+            link.m_aptfStart = null;
             link.CalcRect();
             link.Invalidate(false);
             UpdateRect();
