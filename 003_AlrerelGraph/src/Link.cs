@@ -66,8 +66,7 @@ namespace Alrerel.Graph
 		{
 			// The jump and corner sizes scale with the system icon size, so they follow the
 			// display's DPI setting.
-			System.Drawing.Size size = SystemInformation.IconSize ;
-			m_nJumpUnit = size.Width / 6 ;
+			m_nJumpUnit = SystemInformation.IconSize.Width / 6 ;
 			m_nCornerUnit = SystemInformation.IconSize.Width / 6 ;
 			m_distance = 0 ;
 		}
@@ -1076,7 +1075,7 @@ namespace Alrerel.Graph
 			SizeF roundedSize = GetSizeByRoundCounerSize();
 			PointF _pointA;
 			PointF _pointB;
-			PointF _previousPoint = (PointF)m_aptf[0];
+			PointF _previousPoint = m_aptf[0];
 			for (int i = 0; i < m_aptf.Length - 2; i++)
 			{
 				//计算顶点的2个溢出点
@@ -1202,36 +1201,36 @@ namespace Alrerel.Graph
 			bool bCanJump;
 			float fCosa;
 			float fSina;
-			float fDeltaX;
-			float fDeltaY;
+			float fOffsetY;
+			float fOffsetX;
 			float distance;
-			float fSena;
-			float fRadiusX;
-			float fRadiusY;
+			float fSegAngle;
+			float fSweepAngle;
+			float fStartAngle;
 			int j;
 			PointF pt;
 			PointF pt0;
 			PointF pt3;
-			float cosa;
-			float sina;
+			float fDx;
+			float fDy;
 			SizeF jumpSize = GetSizeByJumpSize();
-			PointF _previousPoint = (PointF)m_aptf[0];
+			PointF _previousPoint = m_aptf[0];
 			for (i = 0; i < m_aptf.Length - 1; i++)
 			{
 				crossPoints = new ArrayList();
 				nbPt = 0;
 				pt1 = _previousPoint;
-				pt2 = (PointF)m_aptf[i + 1];
+				pt2 = m_aptf[i + 1];
 				// A segment is drawn only when it does not run straight on into the next one
-				// (Misc.IsStraightRun). Collinear runs are merged into a single segment that starts at
-				// _previousPoint.
-				if ((i >= m_aptf.Length - 2) || !Misc.IsStraightRun(pt1, pt2, (PointF)m_aptf[i + 2]))
+				// (Misc.IsStraightRun). Collinear runs are merged into a single segment that starts
+				// at _previousPoint.
+				if ((i >= m_aptf.Length - 2) || !Misc.IsStraightRun(pt1, pt2, m_aptf[i + 2]))
 				{
 					bCanJump = false;
 					// Calcul de l'ensemble des points d'intersection avec bon ordre pour l'affichage des sauts
 					for (j = 0; j < m_af.Items.Count; j++)
 					{
-						item = (Item)m_af.Items[j];
+						item = m_af.Items[j];
 						// Only links earlier in Items are tested, so of two crossing links only
 						// the later one draws the jump.
 						if (bCanJump)
@@ -1265,14 +1264,14 @@ namespace Alrerel.Graph
 								pt3 = link.m_aptf[n + 1];
 								// Collinear segments of the other link are merged, so a straight
 								// run split by extra points counts as one crossing.
-								for (; n < link.m_aptf.Length - 2 && Misc.IsStraightRun(pt, pt3, (PointF)link.m_aptf[n + 2]); n++, pt3 = link.m_aptf[n + 1])
+								for (; n < link.m_aptf.Length - 2 && Misc.IsStraightRun(pt, pt3, link.m_aptf[n + 2]); n++, pt3 = link.m_aptf[n + 1])
 								{
 								}
 
 								if (Misc.InterSeg(pt1, pt2, pt, pt3))
 								{
 									// Calcul du point d'intersection
-									bool _inze = true;
+									bool bIntersect = true;
 									float intx, inty;
 									intx = inty = 0;
 									// A vertical segment has no slope, so its line is x = pt1.X
@@ -1281,7 +1280,7 @@ namespace Alrerel.Graph
 									if (pt1.X == pt2.X)
 									{
 										if (pt.X == pt3.X)
-											_inze = false;
+											bIntersect = false;
 										else
 										{
 											float k4;
@@ -1307,7 +1306,7 @@ namespace Alrerel.Graph
 
 											k4 = (pt.Y - pt3.Y) / (pt.X - pt3.X);
 											if (k4 == k3)
-												_inze = false;
+												bIntersect = false;
 											else
 											{
 												intx = (0 - (pt2.Y - k3 * pt2.X - pt3.Y + k4 * pt3.X)) / (k3 - k4);
@@ -1315,7 +1314,7 @@ namespace Alrerel.Graph
 											}
 										}
 									}
-									if (_inze)
+									if (bIntersect)
 									{
 										// Calcul du nombre de segments rencontres, si le segment du link est hors
 										// du groupe de link de la courbe de beizer alors on ne calcule pas le point d'intersection
@@ -1366,23 +1365,23 @@ namespace Alrerel.Graph
 								crossPoints[k] = arc_pt;
 							}
 						}
-						cosa = pt2.X - pt1.X;
-						sina = pt1.Y - pt2.Y;
-						distance = (float)Math.Sqrt(cosa * cosa + sina * sina);
+						fDx = pt2.X - pt1.X;
+						fDy = pt1.Y - pt2.Y;
+						distance = (float)Math.Sqrt(fDx * fDx + fDy * fDy);
 						// A zero-length segment has no direction, so it is skipped with no line
 						// added. _previousPoint is left unchanged.
 						if (distance == 0)
 							continue;
-						fCosa = cosa / distance;
-						fSina = sina / distance;
+						fCosa = fDx / distance;
+						fSina = fDy / distance;
 						// The sideways offset of the jump ends is the jump size scaled by the
 						// segment direction. On a horizontal segment fSina is 0, so both ends stay
 						// on the segment line.
-						fDeltaX = jumpSize.Height * fSina;
-						fDeltaY = jumpSize.Width * fCosa;
+						fOffsetY = jumpSize.Height * fSina;
+						fOffsetX = jumpSize.Width * fCosa;
 						// The segment angle in degrees, from 0 to 180, which sets where the arc
 						// starts.
-						fSena = (float)(180 / 3.14159 * Math.Acos(fCosa));
+						fSegAngle = (float)(180 / 3.14159 * Math.Acos(fCosa));
 						// Calcul des element du carre dans lequel sera inscrit l'arc de cercle representant le saut
 						for (j = 0; j < nbPt; j++)
 						{
@@ -1402,37 +1401,37 @@ namespace Alrerel.Graph
 							// Mostly horizontal segments jump across X and mostly vertical ones
 							// across Y. The pair of corners follows the drawing direction so the
 							// path stays continuous.
-							if (Math.Abs(cosa) >= Math.Abs(sina))
+							if (Math.Abs(fDx) >= Math.Abs(fDy))
 							{
-								if (cosa < 0)
+								if (fDx < 0)
 								{
 									coin1.X = arc_pt.X + jumpSize.Width;
-									coin1.Y = arc_pt.Y + fDeltaX;
+									coin1.Y = arc_pt.Y + fOffsetY;
 									coin2.X = arc_pt.X - jumpSize.Width;
-									coin2.Y = arc_pt.Y - fDeltaX;
+									coin2.Y = arc_pt.Y - fOffsetY;
 								}
 								else
 								{
 									coin1.X = arc_pt.X - jumpSize.Width;
-									coin1.Y = arc_pt.Y + fDeltaX;
+									coin1.Y = arc_pt.Y + fOffsetY;
 									coin2.X = arc_pt.X + jumpSize.Width;
-									coin2.Y = arc_pt.Y - fDeltaX;
+									coin2.Y = arc_pt.Y - fOffsetY;
 								}
 							}
 							else
 							{
-								if (sina < 0)
+								if (fDy < 0)
 								{
-									coin1.X = arc_pt.X - fDeltaY;
+									coin1.X = arc_pt.X - fOffsetX;
 									coin1.Y = arc_pt.Y - jumpSize.Height;
-									coin2.X = arc_pt.X + fDeltaY;
+									coin2.X = arc_pt.X + fOffsetX;
 									coin2.Y = arc_pt.Y + jumpSize.Height;
 								}
 								else
 								{
-									coin1.X = arc_pt.X - fDeltaY;
+									coin1.X = arc_pt.X - fOffsetX;
 									coin1.Y = arc_pt.Y + jumpSize.Height;
-									coin2.X = arc_pt.X + fDeltaY;
+									coin2.X = arc_pt.X + fOffsetX;
 									coin2.Y = arc_pt.Y - jumpSize.Height;
 								}
 							}
@@ -1442,16 +1441,16 @@ namespace Alrerel.Graph
 							{			
 								case Jump.Arc:
 									if (coin1.Y < coin2.Y)
-										fRadiusY = 180 + fSena;
+										fStartAngle = 180 + fSegAngle;
 									else
-										fRadiusY = -fSena + 180;
+										fStartAngle = -fSegAngle + 180;
 									if (coin1.X < coin2.X)
-										fRadiusX = 180;
+										fSweepAngle = 180;
 									else
-										fRadiusX = -180;
+										fSweepAngle = -180;
 									// The sweep is ±180 degrees, so the arc is a half circle
 									// inside rcArc. Its sign follows the direction of travel.
-									path.AddArc(rcArc, fRadiusY, fRadiusX);
+									path.AddArc(rcArc, fStartAngle, fSweepAngle);
 									break;
 								case Jump.Break:
 									// Break leaves a gap: StartFigure ends the current figure and
@@ -1481,12 +1480,12 @@ namespace Alrerel.Graph
 						else
 						{
 							path.AddLine(pt0, m_aptf[i + 1]);
-							_previousPoint = (PointF)m_aptf[i + 1];
+							_previousPoint = m_aptf[i + 1];
 						}
 						continue;
 					}
-					path.AddLine(pt0, (PointF)m_aptf[i + 1]);
-					_previousPoint = (PointF)m_aptf[i + 1];
+					path.AddLine(pt0, m_aptf[i + 1]);
+					_previousPoint = m_aptf[i + 1];
 				}
 			}
 		}
@@ -1581,7 +1580,7 @@ namespace Alrerel.Graph
 					m_aptf[2].Y = (ptDstMid.Y > ptOrgMid.Y)? rcDest.Top : rcDest.Bottom;
 
 					// Calcul du point intermediaire. Coincidence sur le X avec le point
-					// [0] et sur le Y avec le point [2]
+					// [2] et sur le Y avec le point [0]
 					m_aptf[1].X = m_aptf[2].X;
 					m_aptf[1].Y = m_aptf[0].Y;
 					break;
@@ -1688,7 +1687,7 @@ namespace Alrerel.Graph
 					// one node width outward so the route does not cut through the node.
 					if (rcDest.Contains(m_aptf[3]))
 					{
-						if (m_aptf[4].X == (float)rcDest.Right)
+						if (m_aptf[4].X == rcDest.Right)
 						{
 							m_aptf[3].X = m_aptf[4].X + (rcDest.Right - rcDest.Left);
 						}
@@ -1726,7 +1725,7 @@ namespace Alrerel.Graph
 					m_aptf[3].Y = m_aptf[2].Y;
 					if (rcDest.Contains(m_aptf[3]))
 					{
-						if (m_aptf[4].Y == (float)rcDest.Bottom)
+						if (m_aptf[4].Y == rcDest.Bottom)
 						{
 							m_aptf[3].Y = m_aptf[4].Y + (rcDest.Bottom - rcDest.Top);
 						}
@@ -2183,7 +2182,7 @@ namespace Alrerel.Graph
 		/// <returns>Return the graphic path of the link.</returns>
 		public GraphicsPath GetPath()
 		{
-			return (GraphicsPath)GetLinePath();
+			return GetLinePath();
 		}
 
 		/// <summary>
@@ -2264,14 +2263,14 @@ namespace Alrerel.Graph
 			float dist = (float)Math.Sqrt(dx * dx + dy * dy);
 			if (dist == 0)
 				return 0;
-			float sinput = dx / dist;
-			float cosinus = dy / dist;
+			float cosa = dx / dist;
+			float sina = dy / dist;
 			// The magic 3.14159 is an approximation of pi, so the degrees are off by a tiny
 			// fraction.
-			alpha = (int) (180 / 3.14159 * Math.Acos(sinput));
-			if (cosinus < 0)
+			alpha = (int) (180 / 3.14159 * Math.Acos(cosa));
+			if (sina < 0)
 				alpha = -alpha;
-			if (sinput < 0)
+			if (cosa < 0)
 				alpha +=180; 
 			return alpha;
 		}
@@ -2288,14 +2287,13 @@ namespace Alrerel.Graph
 			{
 				case YtLinkTextPosMode.YtMiddelSectPoint :
 					_middPt = iPtCount / 2 ;
-					pt = Misc.MiddlePoint((PointF)m_aptf[_middPt - 1], (PointF)m_aptf[_middPt]);
+					pt = Misc.MiddlePoint(m_aptf[_middPt - 1], m_aptf[_middPt]);
 					break ;
 				case YtLinkTextPosMode.YtFirstSectMiddlePoint :
-					pt = Misc.MiddlePoint((PointF)m_aptf[0], (PointF)m_aptf[1]) ;
+					pt = Misc.MiddlePoint(m_aptf[0], m_aptf[1]) ;
 					break ;
 				case YtLinkTextPosMode.YtLastSectMiddlePoint :
-					int _lastPtIdx = m_aptf.Length ;
-					pt =  Misc.MiddlePoint((PointF)m_aptf[_lastPtIdx - 2], (PointF)m_aptf[_lastPtIdx - 1]) ;
+					pt =  Misc.MiddlePoint(m_aptf[iPtCount - 2], m_aptf[iPtCount - 1]) ;
 					break ;
 			}
 			return pt;
@@ -2306,8 +2304,7 @@ namespace Alrerel.Graph
 		/// </summary>
 		private int GetLinkValidFromPointIndex() 
 		{
-			int _validIndex = m_aptf.Length ;
-			int _idx = _validIndex - 2 ;
+			int _idx = m_aptf.Length - 2 ;
 			PointF _pt = m_aptf[_idx] ;
 			Item _itm = m_af.GetItemByPoint( _pt, ItemSet.Nodes);
 
@@ -2976,14 +2973,10 @@ namespace Alrerel.Graph
 			{
 				Graphics grfx = m_af.CreateGraphics();
 				m_af.CoordinatesDeviceToWorld(grfx);
-				RectangleF rc;
-				RectangleF rc1 = RC;
-				rc = new RectangleF( rc1.Location, RC.Size);
-				rc = Misc.RectFWorldToDevice(grfx, rc);
+				RectangleF rc = Misc.RectFWorldToDevice(grfx, RC);
 				rc.Inflate(m_drawWidth, m_drawWidth);
 				rc.Inflate(m_af.m_selGrabSize, m_af.m_selGrabSize);
-				Rectangle rc2 = Rectangle.Round(rc);
-				m_af.Invalidate(rc2);
+				m_af.Invalidate(Rectangle.Round(rc));
 				grfx.Dispose();
 			}
 		}
@@ -2991,8 +2984,7 @@ namespace Alrerel.Graph
 
 		/// <summary>
 		/// Hit test in world coordinates. It first tests the bounds, then measures the distance to
-		/// the sampled curve or polyline. A hit stores its distance in the static m_distance, so
-		/// the caller can pick the nearest link.
+		/// the sampled curve or polyline. A hit stores its distance in the static m_distance.
 		/// </summary>
 		internal bool HitTest(PointF pt)
 		{
@@ -3178,7 +3170,7 @@ namespace Alrerel.Graph
 		/// </summary>
 		internal void UpdateChildrenFromParent()
 		{
-			PointF pt; ;
+			PointF pt;
 			SizeF sz;
 			foreach (Node nodeChild in m_ccChildren)
 			{
