@@ -317,9 +317,9 @@ namespace Alrerel.Graph
                 float height = (this.m_textMargin.Height * this.RC.Height) / 100f;
                 rc.Inflate(-width, -height);
                 StringFormat formatStr = this.GetAlignmentStr(this.m_alignment);
-                // Despite the name, tWidth holds the measured text height at the available wrap
-                // width (+1 so the last pixel does not force a wrap).
-                float tWidth = gr.MeasureString(text, this.m_font, (int)rc.Size.Width + 1, formatStr).Height;
+                // The measured text height at the available wrap width (+1 so the last pixel does
+                // not force a wrap).
+                float textHeight = gr.MeasureString(text, this.m_font, (int)rc.Size.Width + 1, formatStr).Height;
                 switch (this.m_alignment)
                 {
                     case Alrerel.Graph.Alignment.LeftJustifyMIDDLE:
@@ -327,15 +327,15 @@ namespace Alrerel.Graph
                     case Alrerel.Graph.Alignment.CenterMIDDLE:
                         // Middle alignment centres the measured text but never lets it start above
                         // the top of the text area.
-                        rc.Y = Math.Max((rc.Top + rc.Bottom - tWidth) / 2f, rc.Top);
-                        rc.Height = tWidth;
+                        rc.Y = Math.Max((rc.Top + rc.Bottom - textHeight) / 2f, rc.Top);
+                        rc.Height = textHeight;
                         break;
 
                     case Alrerel.Graph.Alignment.LeftJustifyBOTTOM:
                     case Alrerel.Graph.Alignment.RightJustifyBOTTOM:
                     case Alrerel.Graph.Alignment.CenterBOTTOM:
-                        rc.Y = Math.Max((float)(rc.Bottom - tWidth), rc.Top);
-                        rc.Height = tWidth;
+                        rc.Y = Math.Max(rc.Bottom - textHeight, rc.Top);
+                        rc.Height = textHeight;
                         break;
                 }
                 // The border is added back before the margins are grown again.
@@ -637,7 +637,7 @@ namespace Alrerel.Graph
                 // the outline. A zero draw width uses one device pixel.
                 float nPicOffsetE = (this.m_drawWidth != 0) ? ((float)this.m_drawWidth) : QuadaRen.GetPicOffset(grfx, 1f);
                 rcClip.Inflate((-nPicOffsetE / 2f), (-nPicOffsetE / 2f));
-                RectangleF rectangleF = RectangleF.Empty;
+                RectangleF rcText = RectangleF.Empty;
                 RectangleF rcImage = RectangleF.Empty;
                 // The combined layout is used only when both text and image are drawn, because
                 // text placement then depends on the image height.
@@ -649,12 +649,12 @@ namespace Alrerel.Graph
                     }
                     else if (bdrText)
                     {
-                        rectangleF = this.GetTextRectangle(grfx, rcClip, text);
+                        rcText = this.GetTextRectangle(grfx, rcClip, text);
                     }
                 }
                 else
                 {
-                    this.GetTextAndImageRectangles(grfx, ref rectangleF, ref rcImage, rcClip, text, image);
+                    this.GetTextAndImageRectangles(grfx, ref rcText, ref rcImage, rcClip, text, image);
                 }
                 GraphicsState gs = grfx.Save();
                 // The clip is restored from the saved state afterwards, so the clip set here does
@@ -682,10 +682,10 @@ namespace Alrerel.Graph
                     {
                         float nHeight = m_font.GetHeight(grfx);
                        
-                        rectangleF.Height =  (int)(rectangleF.Height/nHeight)* nHeight ; 
+                        rcText.Height =  (int)(rcText.Height/nHeight)* nHeight ; 
                     }
                     Brush brText = new SolidBrush(m_textColor);
-                    grfx.DrawString(text, m_font, brText, rectangleF, formatStr);
+                    grfx.DrawString(text, m_font, brText, rcText, formatStr);
                     brText.Dispose();
                 }
                 grfx.Restore(gs);
@@ -698,10 +698,11 @@ namespace Alrerel.Graph
         /// <param name="grfx">Graphics object</param>
         internal override void Draw(Graphics grfx)
         {
-            // Without owner draw, 0x1f requests every part. An owner-draw handler returning 0
+            // Without owner draw, every part is requested. An owner-draw handler returning 0
             // suppresses the node entirely.
-            NodeDrawFlags flags = (NodeDrawFlags)(this.m_ownerDraw ? ((int)this.m_af.GetNodeDrawFlags(grfx, this)) : 0x1f);
-            if ((int)flags != 0)
+            NodeDrawFlags flags = this.m_ownerDraw ? this.m_af.GetNodeDrawFlags(grfx, this) :
+                NodeDrawFlags.Shadow | NodeDrawFlags.Fill | NodeDrawFlags.Shape | NodeDrawFlags.Image | NodeDrawFlags.Text;
+            if (flags != 0)
             {
                 GraphicsPath path = this.m_shape.GetPathOfShape(this.m_rc);
                 // A shadow is drawn only if requested, styled, and the node is opaque. A custom
@@ -810,14 +811,13 @@ namespace Alrerel.Graph
         {
             // The frame is computed in device pixels so the grab band has the same width at any
             // zoom.
-            RectangleF f = Misc.RectFWorldToDevice(grfx, this.m_rc);
-            Rectangle r = Rectangle.Round(f);
-            Rectangle r2 = new Rectangle(r.Location, r.Size);
-            r2.Inflate(this.m_af.m_selGrabSize, this.m_af.m_selGrabSize);
+            Rectangle rcInside = Rectangle.Round(Misc.RectFWorldToDevice(grfx, this.m_rc));
+            Rectangle rcOutside = new Rectangle(rcInside.Location, rcInside.Size);
+            rcOutside.Inflate(this.m_af.m_selGrabSize, this.m_af.m_selGrabSize);
             // ControlPaint draws in device coordinates. The world transform is restored right
             // after, so later drawing is not affected.
             this.m_af.CoordinatesWorldToDevice(grfx);
-            ControlPaint.DrawSelectionFrame(grfx, false, r2, r, this.m_af.BackColor);
+            ControlPaint.DrawSelectionFrame(grfx, false, rcOutside, rcInside, this.m_af.BackColor);
             this.m_af.CoordinatesDeviceToWorld(grfx);
         }
 
@@ -915,7 +915,7 @@ namespace Alrerel.Graph
             RectangleF rect = new RectangleF(RC.Location, RC.Size);
             // Inflating by half a handle puts each handle's centre half a handle outside the node,
             // so handles do not cover the outline.
-            rect.Inflate((float)(size.Width / 2f), (float)(size.Height / 2f));
+            rect.Inflate(size.Width / 2f, size.Height / 2f);
             points[0].X = rect.Left;
             points[0].Y = rect.Top;
             points[1].X = (rect.Left + rect.Right) / 2f;
@@ -1064,7 +1064,7 @@ namespace Alrerel.Graph
         }
 
         /// <summary>
-        /// Returns a graphics path of the node which this image belongs to
+        /// Returns a new graphics path of the node's shape outline
         /// </summary>
         /// <returns>GraphicsPath object</returns>
         public GraphicsPath GetPath()
@@ -1092,8 +1092,7 @@ namespace Alrerel.Graph
             float width = (this.m_textMargin.Width * this.RC.Width) / 100f;
             float height = (this.m_textMargin.Height * this.RC.Height) / 100f;
             rcText.Inflate(-width, -height);
-            SizeF ef = grfx.MeasureString(this.m_text, this.m_font, rcText.Size, this.GetFormatDT());
-            float frcTextHeight = ef.Height;
+            float frcTextHeight = grfx.MeasureString(this.m_text, this.m_font, rcText.Size, this.GetFormatDT()).Height;
             switch (this.m_autoSize)
             {
                 case Alrerel.Graph.AutoSize.None:
@@ -1176,7 +1175,7 @@ namespace Alrerel.Graph
                         float nOffsetY = ((this.m_autoSize == AutoSize.None) && (m_imagePosition == ImagePosition.RelativeToText)) ? rcImage.Height : 0f;
                         // The text never starts above the top of its area even when the text is
                         // taller than the space.
-                        rcText.Y = Math.Max((float)(((rcText.Top + rcText.Bottom) - frcTextHeight + nOffsetY) / 2f), rcText.Top);
+                        rcText.Y = Math.Max(((rcText.Top + rcText.Bottom) - frcTextHeight + nOffsetY) / 2f, rcText.Top);
                         rcText.Height = frcTextHeight;
                         break;
                     }
@@ -1184,7 +1183,7 @@ namespace Alrerel.Graph
                 case Alrerel.Graph.Alignment.RightJustifyBOTTOM:
                 case Alrerel.Graph.Alignment.CenterBOTTOM:
                     {
-                        rcText.Y = Math.Max((float)(rcText.Bottom - frcTextHeight), rcText.Top);
+                        rcText.Y = Math.Max(rcText.Bottom - frcTextHeight, rcText.Top);
                         rcText.Height = frcTextHeight;
                         break;
                     }
@@ -1205,8 +1204,7 @@ namespace Alrerel.Graph
             // Measurement uses the vertical-aware format so that the stacked layout matches how
             // DrawString will render.
             StringFormat formatStr = this.GetAlignmentStr(this.m_alignment);
-            SizeF ef = grfx.MeasureString(text, this.m_font, rcText.Size, formatStr);
-            float frcTextHeight = ef.Height;
+            float frcTextHeight = grfx.MeasureString(text, this.m_font, rcText.Size, formatStr).Height;
             switch (this.m_autoSize)
             {
                 case Alrerel.Graph.AutoSize.None:
@@ -1285,7 +1283,7 @@ namespace Alrerel.Graph
                 case Alrerel.Graph.Alignment.CenterMIDDLE:
                     {
                         float nOffsetY = ((this.m_autoSize == AutoSize.None) && (m_imagePosition == ImagePosition.RelativeToText)) ? rcImage.Height : 0f;
-                        rcText.Y = Math.Max((float)(((rcText.Top + rcText.Bottom) - frcTextHeight + nOffsetY) / 2f), rcText.Top);
+                        rcText.Y = Math.Max(((rcText.Top + rcText.Bottom) - frcTextHeight + nOffsetY) / 2f, rcText.Top);
                         rcText.Height = frcTextHeight;
                         break;
                     }
@@ -1293,7 +1291,7 @@ namespace Alrerel.Graph
                 case Alrerel.Graph.Alignment.RightJustifyBOTTOM:
                 case Alrerel.Graph.Alignment.CenterBOTTOM:
                     {
-                        rcText.Y = Math.Max((float)(rcText.Bottom - frcTextHeight), rcText.Top);
+                        rcText.Y = Math.Max(rcText.Bottom - frcTextHeight, rcText.Top);
                         rcText.Height = frcTextHeight;
                         break;
                     }
@@ -1314,8 +1312,7 @@ namespace Alrerel.Graph
             float width = (this.m_textMargin.Width * this.RC.Width) / 100f;
             float height = (this.m_textMargin.Height * this.RC.Height) / 100f;
             frcText.Inflate(-width, -height);
-            SizeF ef = grfx.MeasureString(this.m_text, this.m_font, frcText.Size, this.GetFormatDT());
-            float frcTextHeight = ef.Height;
+            float frcTextHeight = grfx.MeasureString(this.m_text, this.m_font, frcText.Size, this.GetFormatDT()).Height;
             switch (this.m_alignment)
             {
                 case Alrerel.Graph.Alignment.LeftJustifyTOP:
@@ -1326,7 +1323,7 @@ namespace Alrerel.Graph
                 case Alrerel.Graph.Alignment.LeftJustifyMIDDLE:
                 case Alrerel.Graph.Alignment.RightJustifyMIDDLE:
                 case Alrerel.Graph.Alignment.CenterMIDDLE:
-                    frcText.Y = Math.Max((float)(((frcText.Top + frcText.Bottom) - frcTextHeight) / 2f), frcText.Top);
+                    frcText.Y = Math.Max(((frcText.Top + frcText.Bottom) - frcTextHeight) / 2f, frcText.Top);
                     frcText.Height = frcTextHeight;
                     return frcText;
 
@@ -1334,7 +1331,7 @@ namespace Alrerel.Graph
                 case Alrerel.Graph.Alignment.RightJustifyBOTTOM:
                 case Alrerel.Graph.Alignment.CenterBOTTOM:
                     {
-                        frcText.Y = Math.Max((float)(frcText.Bottom - frcTextHeight), frcText.Top);
+                        frcText.Y = Math.Max(frcText.Bottom - frcTextHeight, frcText.Top);
                         frcText.Height = frcTextHeight;
                         return frcText;
                     }
@@ -1361,14 +1358,14 @@ namespace Alrerel.Graph
                 case Alrerel.Graph.Alignment.LeftJustifyBOTTOM:
                 case Alrerel.Graph.Alignment.RightJustifyBOTTOM:
                 case Alrerel.Graph.Alignment.CenterBOTTOM:
-                    frcText.Y = Math.Max((float)(frcText.Bottom - frcTextHeight), frcText.Top);
+                    frcText.Y = Math.Max(frcText.Bottom - frcTextHeight, frcText.Top);
                     frcText.Height = frcTextHeight;
                     return frcText;
 
                 case Alrerel.Graph.Alignment.LeftJustifyMIDDLE:
                 case Alrerel.Graph.Alignment.RightJustifyMIDDLE:
                 case Alrerel.Graph.Alignment.CenterMIDDLE:
-                    frcText.Y = Math.Max((float)(((frcText.Top + frcText.Bottom) - frcTextHeight) / 2f), frcText.Top);
+                    frcText.Y = Math.Max(((frcText.Top + frcText.Bottom) - frcTextHeight) / 2f, frcText.Top);
                     frcText.Height = frcTextHeight;
                     return frcText;
             }
@@ -1539,7 +1536,7 @@ namespace Alrerel.Graph
         }
 
         /// <summary>
-        /// Gets a base rectangle with the selection handles
+        /// Invalidates the area covered by the node's selection handles
         /// </summary>
         internal override void InvalidateHandles()
         {
@@ -1600,7 +1597,6 @@ namespace Alrerel.Graph
         /// <returns>True  if node is destination of given node</returns>
         internal bool IsDestinationOf(Node node)
         {
-            bool b = false;
             // True when any link attached here starts at the given node, i.e. this node receives a
             // link from it.
             foreach (Link link in this.m_aLinks)
@@ -1610,7 +1606,7 @@ namespace Alrerel.Graph
                     return true;
                 }
             }
-            return b;
+            return false;
         }
 
         /// <summary>
@@ -1620,7 +1616,6 @@ namespace Alrerel.Graph
         /// <returns>True  if node is origin of given node</returns>
         internal bool IsOriginOf(Node node)
         {
-            bool b = false;
             foreach (Link link in this.m_aLinks)
             {
                 if (link.m_dst == node)
@@ -1628,7 +1623,7 @@ namespace Alrerel.Graph
                     return true;
                 }
             }
-            return b;
+            return false;
         }
 
         /// <summary>
@@ -1814,7 +1809,7 @@ namespace Alrerel.Graph
         }
 
         /// <summary>
-        /// Sets the <see cref="Node.Location"/> property without any submit to <see cref="T:QuadaRen.UndoRedo"/>.
+        /// Sets the <see cref="Node.Location"/> property without submitting an undo task.
         /// </summary>
         /// <param name="location">New location value</param>
         internal void SetLocation2(PointF location)
@@ -1846,7 +1841,7 @@ namespace Alrerel.Graph
         }
 
         /// <summary>
-        /// Sets the <see cref="Node.Rect"/> property without any submit to <see cref="T:Alrerel.Graph.UndoRedo"/>.
+        /// Sets the <see cref="Node.Rect"/> property without submitting an undo task.
         /// </summary>
         /// <param name="rc">New rect value</param>
         internal void SetRect2(RectangleF rc)
@@ -1903,7 +1898,7 @@ namespace Alrerel.Graph
         }
 
         /// <summary>
-        /// Sets the <see cref="Node.Size"/> property without any submit to <see cref="T:Alrerel.Graph.UndoRedo"/>.
+        /// Sets the <see cref="Node.Size"/> property without submitting an undo task.
         /// </summary>
         /// <param name="size"></param>
         internal void SetSize2(SizeF size)
@@ -2051,9 +2046,8 @@ namespace Alrerel.Graph
         }
 
         /// <summary>
-        /// Hidden, Selectable, LabelEdit, Logical, OwnerDraw, Gradient and Alignment compare
-        /// against the static FlowGraph defaults; the rest compare against this graph's default
-        /// node. A file therefore only reloads correctly into a graph with the same defaults.
+        /// Every property compares against this graph's default node, reached through FlowGraph
+        /// or m_af. A file therefore only reloads correctly into a graph with the same defaults.
         /// </summary>
         public bool ShouldSerializeHidden()
         {
@@ -2832,7 +2826,7 @@ namespace Alrerel.Graph
             if (sValue != null)
                 base.m_nIndex = XmlConvert.ToInt32(sValue);
             this.m_rc = new RectangleF(XmlConvert.ToSingle(reader.GetAttribute("Left")), XmlConvert.ToSingle(reader.GetAttribute("Top")),
-                (float)(XmlConvert.ToSingle(reader.GetAttribute("Width"))), (float)(XmlConvert.ToSingle(reader.GetAttribute("Height"))));
+                XmlConvert.ToSingle(reader.GetAttribute("Width")), XmlConvert.ToSingle(reader.GetAttribute("Height")));
             // A self-closing Node element has no properties: all non-geometry values stay at their
             // defaults.
             if (reader.IsEmptyElement)
@@ -2991,16 +2985,14 @@ namespace Alrerel.Graph
             this.InvalidateHandles();
             if (this.m_autoSize != Alrerel.Graph.AutoSize.None)
             {
-                // The body runs at most once because of the return. ImageToNode keeps the node's
-                // size.
-                while (this.m_autoSize != Alrerel.Graph.AutoSize.ImageToNode)
+                // ImageToNode keeps the node's size.
+                if (this.m_autoSize != Alrerel.Graph.AutoSize.ImageToNode)
                 {
                     this.AdjustNodeSize();
                     this.AdjustNodeLinks();
                     this.InvalidateItem();
                     this.InvalidateHandles();
                     this.m_af.UpdateRect();
-                    return;
                 }
             }
         }
@@ -3480,8 +3472,8 @@ namespace Alrerel.Graph
             {
                 if (RC.Location != value)
                 {
-                    // Negative coordinates throw even when the location is unchanged only if it
-                    // differs; assigning the current location returns early.
+                    // Negative coordinates throw only when the location differs from the current
+                    // one; assigning the current location returns early.
                     if (value.X < 0f || value.Y < 0f)
                     {
                         throw new QuadaRenException(QuadaRen.GetExceptionText(QuadaRen.ExceptionType.OutOfAreaError));
@@ -3988,19 +3980,19 @@ namespace Alrerel.Graph
                 {
                     if (Existing)
                     {
-                        Boolean fEndUndo = false;
+                        Boolean bInGroup = false;
                         if (m_af.UndoAllowed)
                         {
                             // If an undo group is already open, the task joins it. Otherwise a
                             // group is opened here and closed after the children are redocked, so
                             // the style change and the relayout undo as one step.
-                            fEndUndo = m_af.m_undo.IsCurrentActionGroup();
-                            if (!fEndUndo)
+                            bInGroup = m_af.m_undo.IsCurrentActionGroup();
+                            if (!bInGroup)
                                 m_af.m_undo.BeginActionInternal(Alrerel.Graph.Action.AttachmentStyle);
                             m_af.m_undo.SubmitTask(new ItemAtachmentTask(this, Alrerel.Graph.Action.AttachmentStyle));
                         }
                         SetAttachmentStyle(value);
-                        if (m_af.IfUndoAllowed() && !fEndUndo)
+                        if (m_af.IfUndoAllowed() && !bInGroup)
                             m_af.m_undo.EndActionInternal();
                         m_af.IncrementChangedFlag(1);
                     }
@@ -4159,16 +4151,16 @@ namespace Alrerel.Graph
             public Link Add(Node node)
             {
                 // New links take the graph's default link settings.
-                Link link1 = new Link(m_node.m_af.m_deflink);
+                Link link = new Link(m_node.m_af.m_deflink);
                 switch (m_type)
                 {
-                    case LinksCollection.Type.In: m_node.m_af.AddUnownedLink(link1, node, m_node); break;
-                    case LinksCollection.Type.Out: m_node.m_af.AddUnownedLink(link1, m_node, node); break;
+                    case LinksCollection.Type.In: m_node.m_af.AddUnownedLink(link, node, m_node); break;
+                    case LinksCollection.Type.Out: m_node.m_af.AddUnownedLink(link, m_node, node); break;
                     // For InOut the owner node becomes the origin and the given node the
                     // destination.
-                    case LinksCollection.Type.InOut: m_node.m_af.AddUnownedLink(link1, m_node, node); break;
+                    case LinksCollection.Type.InOut: m_node.m_af.AddUnownedLink(link, m_node, node); break;
                 }
-                return link1;
+                return link;
             }
 
             /// <summary>
@@ -4206,14 +4198,14 @@ namespace Alrerel.Graph
             /// <returns>The link that was added</returns>
             public Link Add(Node node, string text)
             {
-                Link link1 = new Link(text, m_node.m_af.m_deflink);
+                Link link = new Link(text, m_node.m_af.m_deflink);
                 switch (m_type)
                 {
-                    case LinksCollection.Type.In: m_node.m_af.AddUnownedLink(link1, node, m_node); break;
-                    case LinksCollection.Type.Out: m_node.m_af.AddUnownedLink(link1, m_node, node); break;
-                    case LinksCollection.Type.InOut: m_node.m_af.AddUnownedLink(link1, m_node, node); break;
+                    case LinksCollection.Type.In: m_node.m_af.AddUnownedLink(link, node, m_node); break;
+                    case LinksCollection.Type.Out: m_node.m_af.AddUnownedLink(link, m_node, node); break;
+                    case LinksCollection.Type.InOut: m_node.m_af.AddUnownedLink(link, m_node, node); break;
                 }
-                return link1;
+                return link;
             }
 
             /// <summary>

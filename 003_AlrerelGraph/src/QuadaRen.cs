@@ -150,16 +150,16 @@ namespace Alrerel.Graph
         /// </summary>
         internal bool BeginActionExternal(Action code)
         {
-            bool flag = false;
+            bool opened = false;
             if (!this.m_inActionGroupExternal)
             {
                 this.m_saveChanged = this.m_af.GetChangedFlag();
                 this.m_inActionGroupExternal = true;
                 this.m_groupIndex++;
                 this.m_groupCode = code;
-                flag = true;
+                opened = true;
             }
-            return flag;
+            return opened;
         }
 
         /// <summary>
@@ -258,10 +258,10 @@ namespace Alrerel.Graph
                 while (CanRedo())
                 {
                     m_index++;
-                    Task task2 = (Task)m_aTask[m_index];
-                    if (task2.GetGroupIndex() == group)
+                    Task nextTask = (Task)m_aTask[m_index];
+                    if (nextTask.GetGroupIndex() == group)
                     {
-                        task2.Redo();
+                        nextTask.Redo();
                     }
                     else
                     {
@@ -334,13 +334,13 @@ namespace Alrerel.Graph
                 int group = task.GetGroupIndex();
                 while (CanUndo())
                 {
-                    Task task2 = (Task)m_aTask[m_index];
-                    if (task2.GetGroupIndex() != group)
+                    Task prevTask = (Task)m_aTask[m_index];
+                    if (prevTask.GetGroupIndex() != group)
                     {
                         break;
                     }
                     m_index--;
-                    task2.Undo();
+                    prevTask.Undo();
                 }
             }
         }
@@ -894,40 +894,39 @@ namespace Alrerel.Graph
 
         public override void Undo()
         {
-            bool flag;
+            bool current;
             switch (this.m_code)
             {
                 case Action.Hidden:
-                    flag = this.m_item.m_hidden;
+                    current = this.m_item.m_hidden;
                     this.m_item.m_hidden = this.m_oldValue;
                     this.m_item.InvalidateItem();
-                    this.m_oldValue = flag;
+                    this.m_oldValue = current;
                     return;
 
                 case Action.Logical:
-                    flag = this.m_item.m_logical;
+                    current = this.m_item.m_logical;
                     this.m_item.m_logical = this.m_oldValue;
-                    this.m_oldValue = flag;
+                    this.m_oldValue = current;
                     return;
 
                 case Action.OwnerDraw:
-                    flag = this.m_item.m_ownerDraw;
+                    current = this.m_item.m_ownerDraw;
                     this.m_item.m_ownerDraw = this.m_oldValue;
-                    this.m_oldValue = flag;
+                    this.m_oldValue = current;
                     return;
 
                 case Action.Selectable:
-                    flag = this.m_item.m_selectable;
+                    current = this.m_item.m_selectable;
                     // Selectable goes through a setter, unlike the other flags, which are written
                     // directly to the field.
                     this.m_item.SetSelectable2(this.m_oldValue);
-                    this.m_oldValue = flag;
+                    this.m_oldValue = current;
                     return;
             }
             // For a code not covered by the cases above, nothing on the item changes and the
             // stored value is reset to false.
-            flag = false;
-            this.m_oldValue = flag;
+            this.m_oldValue = false;
         }
     }
 
@@ -995,7 +994,7 @@ namespace Alrerel.Graph
         public override void Undo()
         {
             Node node = this.m_iItem as Node;
-            RectangleF empty = RectangleF.Empty;
+            RectangleF rcCurrent = RectangleF.Empty;
             switch (this.m_aCode)
             {
                 // The style is restored first and then the saved rectangle is written back over
@@ -1006,10 +1005,10 @@ namespace Alrerel.Graph
                     node.SetDockStyle((DockStyle) this.m_oldValue);
                     this.m_oldValue = (int) dsDockStyle;
                     node.InvalidateItem();
-                    empty = node.m_rc;
+                    rcCurrent = node.m_rc;
                     node.m_rc = this.m_oldRect;
                     node.AdjustNodeLinks();
-                    this.m_oldRect = empty;
+                    this.m_oldRect = rcCurrent;
                     node.InvalidateItem();
                     break;
 
@@ -1018,10 +1017,10 @@ namespace Alrerel.Graph
                     node.SetAutoSize2((AutoSize) this.m_oldValue);
                     this.m_oldValue = (int) autoSize;
                     node.InvalidateItem();
-                    empty = node.m_rc;
+                    rcCurrent = node.m_rc;
                     node.m_rc = this.m_oldRect;
                     node.AdjustNodeLinks();
-                    this.m_oldRect = empty;
+                    this.m_oldRect = rcCurrent;
                     node.InvalidateItem();
                     break;
 
@@ -1037,10 +1036,10 @@ namespace Alrerel.Graph
                     node.SetAttachmentStyle((AttachmentStyle)this.m_oldValue);
                     this.m_oldValue = (int) asAttachmentStyle;
                     node.InvalidateItem();
-                    empty = node.m_rc;
+                    rcCurrent = node.m_rc;
                     node.m_rc = this.m_oldRect;
                     node.AdjustNodeLinks();
-                    this.m_oldRect = empty;
+                    this.m_oldRect = rcCurrent;
                     node.InvalidateItem();
                     break;
 
@@ -2120,7 +2119,8 @@ namespace Alrerel.Graph
         /// </summary>
         internal NodeDrawFlags GetNodeDrawFlags(Graphics g, Node node)
         {
-            DrawNodeEventArgs e = new DrawNodeEventArgs(g, node, (NodeDrawFlags)0x1f);
+            DrawNodeEventArgs e = new DrawNodeEventArgs(g, node, NodeDrawFlags.Shadow | NodeDrawFlags.Fill |
+                NodeDrawFlags.Shape | NodeDrawFlags.Image | NodeDrawFlags.Text);
             if (DrawNode != null)
             {
                 DrawNode(this, e);
