@@ -1237,17 +1237,17 @@ namespace Alrerel.Graph
                             break;
                         case 9:
                             reader.ReadStartElement();
-                            m_endCap = (LineCap)Enum.Parse(typeof(LineCap), reader.ReadString(), false); ;
+                            m_endCap = (LineCap)Enum.Parse(typeof(LineCap), reader.ReadString(), false);
                             reader.ReadEndElement();
                             break;
                         case 10:
                             reader.ReadStartElement();
-                            m_csConnectionStyleOrg = (ConnectionStyle)Enum.Parse(typeof(ConnectionStyle), reader.ReadString(), false); ;
+                            m_csConnectionStyleOrg = (ConnectionStyle)Enum.Parse(typeof(ConnectionStyle), reader.ReadString(), false);
                             reader.ReadEndElement();
                             break;
                         case 11:
                             reader.ReadStartElement();
-                            m_csConnectionStyleDst = (ConnectionStyle)Enum.Parse(typeof(ConnectionStyle), reader.ReadString(), false); ;
+                            m_csConnectionStyleDst = (ConnectionStyle)Enum.Parse(typeof(ConnectionStyle), reader.ReadString(), false);
                             reader.ReadEndElement();
                             break;
                         case 12:
@@ -1276,57 +1276,57 @@ namespace Alrerel.Graph
                         // writes for flags.
                         case 16:
                             reader.ReadStartElement();
-                            m_selectable = ((reader.ReadString() == "True") ? true : false);
+                            m_selectable = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 17:
                             reader.ReadStartElement();
-                            m_ownerDraw = ((reader.ReadString() == "True") ? true : false);
+                            m_ownerDraw = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 18:
                             reader.ReadStartElement();
-                            m_logical = ((reader.ReadString() == "True") ? true : false);
+                            m_logical = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 19:
                             reader.ReadStartElement();
-                            m_hidden = ((reader.ReadString() == "True") ? true : false);
+                            m_hidden = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 20:
                             reader.ReadStartElement();
-                            m_orientedText = ((reader.ReadString() == "True") ? true : false);
+                            m_orientedText = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 21:
                             reader.ReadStartElement();
-                            m_rigid = ((reader.ReadString() == "True") ? true : false);
+                            m_rigid = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 22:
                             reader.ReadStartElement();
-                            m_adjustOrg = ((reader.ReadString() == "True") ? true : false);
+                            m_adjustOrg = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 23:
                             reader.ReadStartElement();
-                            m_adjustDst = ((reader.ReadString() == "True") ? true : false);
+                            m_adjustDst = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 24:
                             reader.ReadStartElement();
-                            m_stretchable = ((reader.ReadString() == "True") ? true : false);
+                            m_stretchable = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 25:
                             reader.ReadStartElement();
-                            m_bHighlightChildren = ((reader.ReadString() == "True") ? true : false);
+                            m_bHighlightChildren = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 26:
                             reader.ReadStartElement();
-                            m_bRemoveChildren = ((reader.ReadString() == "True") ? true : false);
+                            m_bRemoveChildren = (reader.ReadString() == "True");
                             reader.ReadEndElement();
                             break;
                         case 27:
@@ -1340,12 +1340,12 @@ namespace Alrerel.Graph
                             break;
                         case 30:
                             reader.ReadStartElement();
-                            m_leppLinkEndPoiPosMode = (YtLinkEndPoiPosMode)Enum.Parse(typeof(YtLinkEndPoiPosMode), reader.ReadString(), false); ;
+                            m_leppLinkEndPoiPosMode = (YtLinkEndPoiPosMode)Enum.Parse(typeof(YtLinkEndPoiPosMode), reader.ReadString(), false);
                             reader.ReadEndElement();
                             break;
                         case 31:
                             reader.ReadStartElement();
-                            m_tpmTextPosMode = (YtLinkTextPosMode)Enum.Parse(typeof(YtLinkTextPosMode), reader.ReadString(), false); ;
+                            m_tpmTextPosMode = (YtLinkTextPosMode)Enum.Parse(typeof(YtLinkTextPosMode), reader.ReadString(), false);
                             reader.ReadEndElement();
                             break;
                         default:

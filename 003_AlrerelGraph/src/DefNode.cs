@@ -1,10 +1,9 @@
 using System;
 using System.ComponentModel;			// attributes
-using System.Drawing;					// ContentAlignment
-using System.Drawing.Printing;			// PaperSize, PaperKind
+using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Windows.Forms;				// AnchorStyles
-using System.Xml;						// XmlTextWriter
+using System.Windows.Forms;
+using System.Xml;
 
 
 namespace Alrerel.Graph
@@ -411,50 +410,50 @@ namespace Alrerel.Graph
             }
             reader.ReadStartElement();
 
-            #region Hashtable
+            #region Element names
             // Maps element names to case labels in the switch below. The keys must match the names
             // WriteXml writes and the labels must match the case numbers. The capacity of 38 is
             // the number of entries.
-            System.Collections.Generic.Dictionary<string, int> hashtable = new System.Collections.Generic.Dictionary<string, int>( 38 );
+            System.Collections.Generic.Dictionary<string, int> readerNames = new System.Collections.Generic.Dictionary<string, int>( 38 );
 
-            hashtable.Add("Font", 0);			
-            hashtable.Add("FillColor", 1);
-            hashtable.Add("DrawColor", 2);
-            hashtable.Add("TextColor", 3);
-            hashtable.Add("GradientColor", 4);
-            hashtable.Add("Shape", 5);
-            hashtable.Add("Shadow", 6);
-            hashtable.Add("AutoSize", 7);
-            hashtable.Add("Alignment", 8);
-            hashtable.Add("ImagePosition", 9);
-            hashtable.Add("Trimming", 10);
-            hashtable.Add("GradientMode", 11);
-            hashtable.Add("BackMode", 12);
-            hashtable.Add("DashStyle", 13);
-            hashtable.Add("AttachmentStyle", 14);
-            hashtable.Add("DockStyle", 15);
-            hashtable.Add("DrawWidth", 16);
-            hashtable.Add("ImageIndex", 17);
-            hashtable.Add("ImageLocation", 18);
-            hashtable.Add("TextMargin", 19);
-            hashtable.Add("Selectable", 20);
-            hashtable.Add("Hidden", 21);
-            hashtable.Add("Transparent", 22);
-            hashtable.Add("OwnerDraw", 23);
-            hashtable.Add("Logical", 24);
-            hashtable.Add("Gradient", 25);
-            hashtable.Add("XMoveable", 26);
-            hashtable.Add("YMoveable", 27);
-            hashtable.Add("XSizeable", 28);
-            hashtable.Add("YSizeable", 29);
-            hashtable.Add("InLinkable", 30);
-            hashtable.Add("OutLinkable", 31);
-            hashtable.Add("LabelEdit", 32);
-            hashtable.Add("HighlightChildren", 33);
-            hashtable.Add("RemoveChildren", 34);
-            hashtable.Add("Text", 35);
-            hashtable.Add("Tooltip", 36);
-            hashtable.Add("Url", 37);
+            readerNames.Add("Font", 0);			
+            readerNames.Add("FillColor", 1);
+            readerNames.Add("DrawColor", 2);
+            readerNames.Add("TextColor", 3);
+            readerNames.Add("GradientColor", 4);
+            readerNames.Add("Shape", 5);
+            readerNames.Add("Shadow", 6);
+            readerNames.Add("AutoSize", 7);
+            readerNames.Add("Alignment", 8);
+            readerNames.Add("ImagePosition", 9);
+            readerNames.Add("Trimming", 10);
+            readerNames.Add("GradientMode", 11);
+            readerNames.Add("BackMode", 12);
+            readerNames.Add("DashStyle", 13);
+            readerNames.Add("AttachmentStyle", 14);
+            readerNames.Add("DockStyle", 15);
+            readerNames.Add("DrawWidth", 16);
+            readerNames.Add("ImageIndex", 17);
+            readerNames.Add("ImageLocation", 18);
+            readerNames.Add("TextMargin", 19);
+            readerNames.Add("Selectable", 20);
+            readerNames.Add("Hidden", 21);
+            readerNames.Add("Transparent", 22);
+            readerNames.Add("OwnerDraw", 23);
+            readerNames.Add("Logical", 24);
+            readerNames.Add("Gradient", 25);
+            readerNames.Add("XMoveable", 26);
+            readerNames.Add("YMoveable", 27);
+            readerNames.Add("XSizeable", 28);
+            readerNames.Add("YSizeable", 29);
+            readerNames.Add("InLinkable", 30);
+            readerNames.Add("OutLinkable", 31);
+            readerNames.Add("LabelEdit", 32);
+            readerNames.Add("HighlightChildren", 33);
+            readerNames.Add("RemoveChildren", 34);
+            readerNames.Add("Text", 35);
+            readerNames.Add("Tooltip", 36);
+            readerNames.Add("Url", 37);
             #endregion
 
             while (reader.NodeType == XmlNodeType.Element) {
@@ -462,7 +461,7 @@ namespace Alrerel.Graph
                 int index;
                 // Any unknown name maps to -1, which falls through to the default case and is
                 // skipped.
-                if (!hashtable.TryGetValue(reader.Name, out index))
+                if (!readerNames.TryGetValue(reader.Name, out index))
                     index = -1;
 
                 switch ( index ) {
@@ -538,7 +537,7 @@ namespace Alrerel.Graph
                     m_dashStyle = (DashStyle) Enum.Parse( typeof(DashStyle), reader.ReadString(), false);
                     reader.ReadEndElement();
                     break;
-                case 14:		//("AttchmentStyle"):
+                case 14:		//("AttachmentStyle"):
                     reader.ReadStartElement();
                     m_asAttachmentStyle = (AttachmentStyle) Enum.Parse( typeof(AttachmentStyle), reader.ReadString(), false);
                     reader.ReadEndElement();
@@ -679,7 +678,7 @@ namespace Alrerel.Graph
         /// DefaultValue tells the designer which value is not persisted and enables Reset in the
         /// property grid.
         /// </summary>
-        [DefaultValue(7), 
+        [DefaultValue((int) Alignment.CenterMIDDLE), 
             Description("Returns/sets the default node text alignment style."), 
             NotifyParentProperty(true)]		
         public Alignment Alignment {

@@ -466,9 +466,8 @@ namespace Alrerel.Graph
             {
                 m_link.m_af.m_undo.SubmitTask(new StretchLinkTask(m_link));
             }
-            // The new point is inserted before the last two entries of the point array, so the
-            // existing end entries keep their positions. Example: with 4 points the new one goes
-            // in at index 2.
+            // The new point is inserted before the last entry of the point array, so the
+            // destination end stays last. Example: with 4 points the new one goes in at index 3.
             m_link.m_aptf = m_link.InsertPoint(m_link.m_aptf.Length - 2, pt);
             m_link.Invalidate(true);
             // The graph bounds are recalculated only when the point lies inside the current
@@ -727,10 +726,10 @@ namespace Alrerel.Graph
         {
             if (value is Grid)
             {
-                Grid value2 = (Grid)value;
+                Grid grid = (Grid)value;
                 if (destinationType == typeof(string))
                 {
-                    return value2.ToString();
+                    return grid.ToString();
                 }
                 // Designer serialisation rebuilds the grid through its five-argument constructor;
                 // the order of these values must match the parameter types below.
@@ -740,11 +739,11 @@ namespace Alrerel.Graph
                     // so they can be serialized.
                     object[] values = new object[]
                     {
-                      value2.Draw,
-                      value2.Snap,
-                      value2.Style,
-                      value2.Color,
-                      value2.Size
+                      grid.Draw,
+                      grid.Snap,
+                      grid.Style,
+                      grid.Color,
+                      grid.Size
                     };
                     // Create an array to store the types of the parameters.
                     Type[] paramTypes = new Type[]
@@ -902,9 +901,7 @@ namespace Alrerel.Graph
         /// </summary>
         internal bool IsCycleDirected()
         {
-            // Despite its name, this flag is true when a cycle is found; the method returns true
-            // for a cyclic graph.
-            Boolean isSafe = false;
+            Boolean hasCycle = false;
 
             ResetGraph();       // 首先初始化图，防止前一次选择点影响本次查找
             // Numbers must restart at zero for each check so the comparisons below only see
@@ -930,15 +927,15 @@ namespace Alrerel.Graph
                         // 1, and the link b→a has destination 1 greater than origin 0.
                         if (!link.Reflexive && link.m_logical && link.m_dst.m_logical && link.m_org.m_logical && link.m_dst.m_postOrderNumber > link.m_org.m_postOrderNumber)
                         {
-                            isSafe = true;
+                            hasCycle = true;
                             break;
                         }
                     }
                 }
-                if (isSafe)
+                if (hasCycle)
                     break;
             }
-            return isSafe;
+            return hasCycle;
         }
 
         /// <summary>
@@ -991,8 +988,7 @@ namespace Alrerel.Graph
         /// <param name="node">待检测环的结点</param>
         private bool VisitNode(Node node)
         {
-            // Here true means a cycle was found, not that the graph is acyclic.
-            Boolean isSafe = false;  // 判断无向无环图的变量
+            Boolean hasCycle = false;  // 判断无向无环图的变量
 
             node.m_visited = true;   // 该节点标识已经访问过
             foreach (Link link in node.Links)  // 搜索选中节点的所有可见的弧
@@ -1009,18 +1005,18 @@ namespace Alrerel.Graph
                         // between the same pair of nodes count as a cycle.
                         if (nodeNext.m_visited)  // 遍历时发现已经遍历过的结点，则判断无向有环
                         {
-                            isSafe = true;
+                            hasCycle = true;
                         }
                         else
                         {
-                            isSafe = VisitNode(nodeNext);  // 递归调用遍历图结点的子程序
+                            hasCycle = VisitNode(nodeNext);  // 递归调用遍历图结点的子程序
                         }
-                        if (isSafe)
+                        if (hasCycle)
                             break;  // 根据是否已经判断无向有环退出无向无环图的判断
                     }
                 }
             }
-            return isSafe;
+            return hasCycle;
         }
     }
 }

@@ -102,32 +102,32 @@ namespace Alrerel.Graph
         /// </summary>
         internal PointF Adjust(PointF pt)
         {
-            Point pointF = new Point((int)pt.X, (int)pt.Y);
+            Point point = new Point((int)pt.X, (int)pt.Y);
             if (m_size.Width > 0)
             {
-                int num = pointF.X%m_size.Width;
-                if (num >= (m_size.Width/2))
+                int remX = point.X%m_size.Width;
+                if (remX >= (m_size.Width/2))
                 {
-                    pointF.X += (m_size.Width - num);
+                    point.X += (m_size.Width - remX);
                 }
                 else
                 {
-                    pointF.X -= num;
+                    point.X -= remX;
                 }
             }
             if (m_size.Height > 0)
             {
-                int num2 = pointF.Y%m_size.Height;
-                if (num2 >= (m_size.Height/2))
+                int remY = point.Y%m_size.Height;
+                if (remY >= (m_size.Height/2))
                 {
-                    pointF.Y += (m_size.Height - num2);
+                    point.Y += (m_size.Height - remY);
                 }
                 else
                 {
-                    pointF.Y -= num2;
+                    point.Y -= remY;
                 }
             }
-            return new PointF((float)pointF.X, (float)pointF.Y);
+            return new PointF((float)point.X, (float)point.Y);
         }
 
         public object Clone()
@@ -139,7 +139,7 @@ namespace Alrerel.Graph
 
         internal bool Equals(object obj)
         {
-            bool flag = false;
+            bool equal = false;
             if (obj is Grid)
             {
                 Grid grid = (Grid)obj;
@@ -148,10 +148,10 @@ namespace Alrerel.Graph
                      (m_size.Width == grid.m_size.Width)) &&
                     (m_size.Height == grid.m_size.Height))
                 {
-                    flag = true;
+                    equal = true;
                 }
             }
-            return flag;
+            return equal;
         }
 
         /// <summary>
@@ -159,14 +159,14 @@ namespace Alrerel.Graph
         /// </summary>
         internal bool IsDefault()
         {
-            bool flag = false;
+            bool isDefault = false;
             if (((((!m_draw && !m_snap) && (m_style == GridStyle.DottedLines)) &&
-                  (m_color == SystemColors.GrayText)) && (m_size.Width == 15)) &&
-                (m_size.Height == 15))
+                  (m_color == SystemColors.GrayText)) && (m_size.Width == DefXGrid)) &&
+                (m_size.Height == DefYGrid))
             {
-                flag = true;
+                isDefault = true;
             }
-            return flag;
+            return isDefault;
         }
 
         internal virtual void OnChange(EventArgs e)
@@ -183,7 +183,7 @@ namespace Alrerel.Graph
             m_snap = false;
             m_style = GridStyle.DottedLines;
             m_color = SystemColors.GrayText;
-            m_size = new Size(15, 15);
+            m_size = new Size(DefXGrid, DefYGrid);
         }
 
         public void ResetColor()
@@ -193,8 +193,8 @@ namespace Alrerel.Graph
 
         public void ResetSize()
         {
-            m_size.Width = 15;
-            m_size.Height = 15;
+            m_size.Width = DefXGrid;
+            m_size.Height = DefYGrid;
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace Alrerel.Graph
         /// </summary>
         public bool ShouldSerializeSize()
         {
-            return (m_size.Width != 15 || m_size.Height != 15);
+            return (m_size.Width != DefXGrid || m_size.Height != DefYGrid);
         }
 
         public override string ToString()
@@ -233,15 +233,15 @@ namespace Alrerel.Graph
         /// </summary>
         internal void DrawPageGrid(Graphics gGraph, Rectangle rcRect)
         {
-            if (m_size.Width != 0 && Size.Height != 0)
+            if (m_size.Width != 0 && m_size.Height != 0)
             {
                 Size size = m_size;
                 Pen pen = new Pen(this.m_color);
                 // Integer division moves the start back to a grid multiple. For example, Left 37
                 // with width 15 starts at 30, so lines stay aligned to the page origin instead of
                 // the clip rectangle.
-                float num = (rcRect.Left/size.Width)*size.Width;
-                float num2 = (rcRect.Top/size.Height)*size.Height;
+                float left = (rcRect.Left/size.Width)*size.Width;
+                float top = (rcRect.Top/size.Height)*size.Height;
                 float right = rcRect.Right;
                 float bottom = rcRect.Bottom;
                 switch (this.m_style)
@@ -256,11 +256,11 @@ namespace Alrerel.Graph
                                                       {
                                                           1f, size.Height - 1f
                                                       };
-                            for (float i = num;
+                            for (float i = left;
                                  i <= right;
                                  i += size.Width)
                             {
-                                gGraph.DrawLine(pen, i, num2,
+                                gGraph.DrawLine(pen, i, top,
                                                 i, bottom);
                             }
                             break;
@@ -268,18 +268,18 @@ namespace Alrerel.Graph
                     case GridStyle.DottedLines:
                         pen.Width = 1f;
                         pen.DashStyle = DashStyle.Dot;
-                        for (float i = num;
+                        for (float i = left;
                              i <= right;
                              i += size.Width)
                         {
-                            gGraph.DrawLine(pen, i, num2,
+                            gGraph.DrawLine(pen, i, top,
                                             i, bottom);
                         }
-                        for (float j = num2;
+                        for (float j = top;
                              j <= bottom;
                              j += size.Height)
                         {
-                            gGraph.DrawLine(pen, num, j,
+                            gGraph.DrawLine(pen, left, j,
                                             right, j);
                         }
                         break;
@@ -287,18 +287,18 @@ namespace Alrerel.Graph
                         // A zero-width pen draws one pixel wide whatever the Graphics transform
                         // is.
                         pen.Width = 0;
-                        for (float i = num;
+                        for (float i = left;
                              i <= right;
                              i += size.Width)
                         {
-                            gGraph.DrawLine(pen, i, num2,
+                            gGraph.DrawLine(pen, i, top,
                                             i, bottom);
                         }
-                        for (float j = num2;
+                        for (float j = top;
                              j <= bottom;
                              j += size.Height)
                         {
-                            gGraph.DrawLine(pen, num, j,
+                            gGraph.DrawLine(pen, left, j,
                                             right, j);
                         }
                         break;
@@ -360,7 +360,7 @@ namespace Alrerel.Graph
         }
 
         [NotifyParentProperty(true),
-         DefaultValue(2),
+         DefaultValue((int) GridStyle.DottedLines),
          Description("Returns/sets the grid style.")]
         public GridStyle Style
         {

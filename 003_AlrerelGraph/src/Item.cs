@@ -85,7 +85,7 @@ namespace Alrerel.Graph
 		{
 			Rectangle rcClient = m_af.GetClientRectangleInWorldCoordinates();
 			
-			// Determine the center of free space above this item.
+			// Determine the center of this item.
 			PointF pt = Misc.CenterPoint(m_rc);
 			// This shifts the item's center by half the client size, giving the top-left scroll
 			// point that centers the item. For example, center (500,400) with a 200x100 client
@@ -107,7 +107,7 @@ namespace Alrerel.Graph
 			rc = Misc.RectFWorldToDevice(g, rc);
 			g.Dispose();
 			
-			// Get the scrolling position when this item is in client's top corner.
+			// Get the scrolling position that centers this item in the client area.
 			pt = new PointF(rc.Right, rc.Bottom);
 			
 			// Now ScrollPosition computes the minimum padding necessary.
@@ -551,7 +551,7 @@ namespace Alrerel.Graph
 		/// Gets and sets the url associated with the item.
 		/// </summary>
 		[Description("Returns/sets the url associated with the item")]
-		[Category("Data"), ]
+		[Category("Data")]
 		public string Url
 		{ 
 			set

@@ -62,7 +62,6 @@ namespace Alrerel.Graph
             separator = new char [ ] { '=' };
             string [] attributes = items [ 1 ].Split( separator );
             m_orthogonalDynamic = attributes [ 1 ].Trim( ) == "True";
-            separator = new char [ ] { '=' };
             attributes = items [ 2 ].Split( separator );
             m_roundedCorner = attributes [ 1 ].Trim( ) == "True";
         }

@@ -6,7 +6,7 @@ namespace Alrerel.Graph
 	using System.Collections;
 
 	/// <summary>
-	/// Same swap pattern for a box's text alignment.
+	/// Swaps a node's text alignment; Redo repeats the swap.
 	/// </summary>
 	internal class NodeAlignmentTask : Task
 	{

@@ -3,8 +3,8 @@ using System;
 namespace Alrerel.Graph
 {
 	/// <summary>
-	/// Keeps the earlier parent, which may be null, and swaps it through SetParent so the node's
-	/// links to it are updated.
+	/// Keeps the earlier parent, which may be null, and swaps it through SetParent, so the child
+	/// lists of both parents are updated.
 	/// </summary>
 	internal class SetNodeParentTask : Task
 	{

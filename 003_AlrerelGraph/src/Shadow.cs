@@ -33,26 +33,26 @@ namespace Alrerel.Graph
 			// as its name or as "A, R, G, B". For example, "RightBottom; GrayText; {Width=4,
 			// Height=4}" gives a 4×4 offset.
 			char[] tch = { ';' };
-			string[] ss = format.Split(tch);
-			string s = ss[2].Trim();
+			string[] parts = format.Split(tch);
+			string sizeText = parts[2].Trim();
 			// Strips the braces that Size.ToString puts around "Width=W, Height=H".
-			s = s.Substring(1, s.Length-2);
+			sizeText = sizeText.Substring(1, sizeText.Length-2);
 			char[] tchs = { ',' };
-			string[] sss = s.Split(tchs);
+			string[] sizeParts = sizeText.Split(tchs);
 			tch[0] = '=';
-			string[] ttt = sss[0].Trim().Split(tch);
-			string[] ttt2 = sss[1].Trim().Split(tch);
-			Size sz = new Size(Convert.ToInt32(ttt[1].Trim()), Convert.ToInt32(ttt2[1].Trim()));
+			string[] widthParts = sizeParts[0].Trim().Split(tch);
+			string[] heightParts = sizeParts[1].Trim().Split(tch);
+			Size sz = new Size(Convert.ToInt32(widthParts[1].Trim()), Convert.ToInt32(heightParts[1].Trim()));
 			if(sz.Width < 0 || sz.Height < 0)
 				throw new QuadaRenException(QuadaRen.GetExceptionText(QuadaRen.ExceptionType.ShadowSizeCannotBeNegative));
 			m_size = sz;
 			// Style names are matched case-sensitively.
-			m_style = (ShadowStyle) Enum.Parse(typeof(ShadowStyle), ss[0].Trim(), false);
-			string[] argb = ss[1].Split(tchs);
+			m_style = (ShadowStyle) Enum.Parse(typeof(ShadowStyle), parts[0].Trim(), false);
+			string[] argb = parts[1].Split(tchs);
 			if(argb.Length == 4)
 				m_color = Color.FromArgb(Convert.ToInt32(argb[0]), Convert.ToInt32(argb[1]), Convert.ToInt32(argb[2]), Convert.ToInt32(argb[3]));
 			else
-				m_color = Color.FromName(ss[1].Trim());
+				m_color = Color.FromName(parts[1].Trim());
 		}
 
 		/// <summary>

@@ -173,8 +173,8 @@ namespace Alrerel.Graph
 				case ShapeStyle.MultiDocument: 
 				case ShapeStyle.Pentagon: 
 				case ShapeStyle.OrGate: 
-					// These styles use Bezier curves whose control points lie outside the drawn
-					// outline, so the bounds are taken from a flattened copy; bounds of the
+					// Some of these styles use Bezier curves whose control points lie outside the
+					// drawn outline, so the bounds are taken from a flattened copy; bounds of the
 					// unflattened path would include the control points and shrink the shape when
 					// scaled.
 					GraphicsPath gp2 = ((GraphicsPath) (gp.Clone()));
@@ -202,7 +202,7 @@ namespace Alrerel.Graph
 			switch (m_orientation)
 			{
 				
-				// Each case turns the outline clockwise on screen around the centre of the
+				// Each case turns the outline counter-clockwise on screen around the centre of the
 				// normalised box. so_0, and any other value, leaves the matrix as the identity.
 				case ShapeOrientation.so_90: 
 					mx.RotateAt((float) - 90, Misc.CenterPoint(boundaries));
@@ -233,7 +233,7 @@ namespace Alrerel.Graph
 		
 		private static PointF[] GetPolyPoint(ShapeStyle style, RectangleF rc)
 		{
-			float AngleSin, D;
+			float DegToRad, D;
 			int i;
 			switch (style)
 			{
@@ -330,13 +330,13 @@ namespace Alrerel.Graph
 					// Converts degrees to radians with pi rounded to 3.1416. The vertex angle is
 					// measured from the downward vertical: with Start 0 the first vertex is the
 					// bottom middle of rc.
-					AngleSin = (float) 3.1416/180;
+					DegToRad = (float) 3.1416/180;
 					// Integer division gives 90, 60, 72 and 45 degrees for 4, 6, 5 and 8 vertices,
 					// all exact, so the polygon closes evenly.
-					int AngleAdd = (int) (360 / Nb);
+					int AngleAdd = 360 / Nb;
 					for (i = 0; i <= Nb - 1; i++)
 					{
-                        D = (float)(Start * AngleSin);
+                        D = Start * DegToRad;
 
                         Poly[i].X = rc.Left + rc.Width / 2 + rc.Width / 2 * (float)Math.Sin(D);
                         Poly[i].Y = rc.Top + rc.Height / 2 + rc.Height / 2 * (float)Math.Cos(D);
@@ -409,13 +409,13 @@ namespace Alrerel.Graph
 				case ShapeStyle.SequentialAccessStorage: 
 					Start = - 45;
 					PointF[] poly = new PointF[24];
-					AngleSin = (float) (3.1416/180);
+					DegToRad = (float) (3.1416/180);
 					for (i = 0; i <= 21; i++)
 					{
-						D = (float) (Start * AngleSin);
+						D = Start * DegToRad;
                         poly[i].X = rc.Left + rc.Width / 2 + rc.Width / 2 * (float)Math.Cos(D);
                         poly[i].Y = rc.Top + rc.Height / 2 - rc.Height / 2 * (float)Math.Sin(D);
-						Start = (float) (Start + 15);
+						Start = Start + 15;
 					}
 					poly[22].X = rc.Left + rc.Width;
 					poly[22].Y = poly[21].Y;
@@ -485,7 +485,7 @@ namespace Alrerel.Graph
 						PointF m = Misc.CenterPoint(rc);
 						// 0.707 approximates cos 45 and sin 45, so the diagonals end close to the
 						// circle at 45 degrees.
-						float wx = (float) (rc.Width / 2 * COS_45), wy = (float) (rc.Height / 2 * SIN_45);
+						float wx = rc.Width / 2 * COS_45, wy = rc.Height / 2 * SIN_45;
 						gp.AddLine(m.X - wx, m.Y - wy, m.X + wx, m.Y + wy);
 						gp.CloseFigure();
 						gp.AddLine(m.X + wx, m.Y - wy, m.X - wx, m.Y + wy);
@@ -622,17 +622,17 @@ namespace Alrerel.Graph
 						gp.AddLine(rc.Right - rc.Width / 4, rc.Bottom, rc.Left, rc.Bottom);
 						// A negative sweep draws the left arc from bottom to top, continuing the
 						// outline in the same direction.
-						gp.AddArc(rc.Left - rc.Width / 4, rc.Top, rc.Width / 2, rc.Height, 090, - 180);
+						gp.AddArc(rc.Left - rc.Width / 4, rc.Top, rc.Width / 2, rc.Height, 90, - 180);
 					}
 					return gp;
 				
 				
 				case ShapeStyle.Sort: 
-					PointF[] poll = GetPolyPoint(style, rc);
-					gp.AddLines(poll);
+					PointF[] poly = GetPolyPoint(style, rc);
+					gp.AddLines(poly);
 					// Sort is the four-point losange with a horizontal line added between its left
-					// and right vertices, poll[1] and poll[3].
-					gp.AddLine(poll[1], poll[3]);
+					// and right vertices, poly[1] and poly[3].
+					gp.AddLine(poly[1], poly[3]);
 					gp.CloseFigure();
 					return gp;
 				
@@ -924,7 +924,7 @@ namespace Alrerel.Graph
 		}
 
 		/// <summary>
-		/// Returns/sets the shadow orientation of the Shape object.
+		/// Returns/sets the orientation of the Shape object.
 		/// </summary>
 		[ NotifyParentProperty(true), DefaultValue((int) ShapeOrientation.so_0), 
 		Description("Returns/sets the shadow orientation of the Shape object.") ]

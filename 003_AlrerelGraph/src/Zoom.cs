@@ -25,9 +25,9 @@ namespace Alrerel.Graph
 			// Each part is converted with the current culture, and text with no ';' throws
 			// IndexOutOfRangeException.
 			char[] tch = { ';' };
-			string[] ss = format.Split(tch);
-			float fX = Convert.ToSingle(ss[0]);
-			float fY = Convert.ToSingle(ss[1]);
+			string[] parts = format.Split(tch);
+			float fX = Convert.ToSingle(parts[0]);
+			float fY = Convert.ToSingle(parts[1]);
 			// Both factors are checked before either field is set, so a zero or negative factor
 			// leaves no half-built object.
 			if(fX <= 0 || fY<= 0)
